@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Assets.Project.Scripts.GameCore.Logic.Event.Trigger
+{
+    class Class1
+    {
+    }
+}

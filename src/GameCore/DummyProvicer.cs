@@ -1,0 +1,14 @@
+using System.IO;
+using GameCore.MenuProviders;
+
+using GameCore.Data;
+
+namespace GameCore
+{
+	public static class DummyProvicer
+	{
+		private static GameBoard _Instance;
+		
+		public static GameBoard Instance => _Instance ?? (_Instance = new GameBoard(new DirectoryInfo("/")));
+	}
+}
