@@ -7,7 +7,6 @@ using GameCore.Define;
 using GameCore.Data;
 using Util.Singleton;
 using Util.Sounds;
-using ThirdParty;
 
 public class NPCFactory : MonoBehaviour
 {

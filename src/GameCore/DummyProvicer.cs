@@ -1,5 +1,4 @@
 using System.IO;
-using GameCore.MenuProviders;
 
 using GameCore.Data;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using System.IO;
 
 using GameCore.Define;
-using GameCore.Interface;
 
 using GameCore.Data;
 

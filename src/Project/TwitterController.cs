@@ -34,7 +34,7 @@ namespace Project
                      }
                      SocialConnector.Callback = null;
                  };
-                SocialConnector.PostMessage(SocialConnector.ServiceType.TWITTER, message, null, $"{Application.persistentDataPath}/{filePath}");
+                SocialConnector.PostMessage(SocialConnector.ServiceType.Twitter, message, null, $"{Application.persistentDataPath}/{filePath}");
             }, ScreenShotUtil.SynthesisCaptchaScreen(null, filePath, ScreenShotOptions)));
         }
 

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Xml.Linq;
 using Builds.Event.Script;
 using GameCore.Define;
-using GameCore.Interface;
 using UnityEngine;
 
 namespace GameCore.Data

@@ -1,22 +1,11 @@
-using ScriptableObjectArchitecture;
 using System.Xml.Linq;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using static InventoryPanel;
-using StandardAssets.Characters.Physics;
-using StandardAssets.Characters.Physics.Extension;
 using GameCore.Define;
 using GameCore.Data.Event;
-using GameCore.Define.Logic;
-using GameCore.Define.ScriptiableObject;
-using GameCore.Data.QuestEvent;
-using static AdManager;
-using GameCore.Data.RouletteTheme;
 using TMPro;
 using GameCore;
-using DialogMassage;
-using GameCore.Data.Message;
 
 namespace GameCore.Data
 {

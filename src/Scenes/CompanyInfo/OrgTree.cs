@@ -6,7 +6,6 @@ using UnityEngine.UI;
 
 using GameCore.Define;
 using GameCore.Data;
-using GameCore.Job;
 using Util.Sounds;
 using Util.Singleton;
 

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
 using GameCore.Data;
-using GameCore.Job;
 using GameCore.Define;
 using Util.Sounds;
 using Util.Singleton;

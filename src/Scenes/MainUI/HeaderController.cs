@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Linq;
 using GameCore.Data;
 using GameCore.Define;
-using GameCore.Event;
 
 namespace Scenes.MainUI
 {

@@ -3,7 +3,6 @@ using System.IO;
 using System;
 using System.Linq;
 using TMPro;
-using UI.TextFields;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

@@ -315,7 +315,7 @@ namespace Scenes.Title
                 SocialConnector.Callback = null;
             };
 
-            SocialConnector.PostMessage(SocialConnector.ServiceType.twitter, dispMessage, imagePath, null);
+            SocialConnector.PostMessage(SocialConnector.ServiceType.Twitter, dispMessage, imagePath, null);
         }
 
         private void CompleteShare(bool result)

@@ -82,6 +82,8 @@ namespace GameCore.Data.Characteristic
 {
     public class CharacteristicParam : IXNodeSelialized, INamedEntity
     {
+        public CharacteristicParam() { }
+
         public CharacteristicParam(string name
             , string flavor
             , string[] effectDetails

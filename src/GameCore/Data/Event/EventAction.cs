@@ -1,17 +1,7 @@
-using ScriptableObjectArchitecture;
 using System.Xml.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using static InventoryPanel;
-using StandardAssets.Characters.Physics;
-using StandardAssets.Characters.Physics.Extension;
 using GameCore.Define;
-using GameCore.Define.Logic;
-using GameCore.Define.ScriptiableObject;
-using GameCore.Define.Event;
-using GameCore.Define.Event.EventActionData;
-using GameCore.Define.Battle;
-using GameCore.Data.RouletteTheme;
 using TMPro;
 using GameCore;
 

@@ -1,4 +1,3 @@
-using GameCore.Define.Event;
 using System.Xml.Linq;
 
 namespace GameCore.Data.Event

@@ -1,0 +1,7 @@
+namespace GameCore.Data
+{
+    public interface IEntityID
+    {
+        System.Guid ID { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace GameCore.Data
+{
+    public interface INamedEntity
+    {
+        string Name { get; }
+    }
+}
