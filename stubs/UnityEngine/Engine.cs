@@ -134,9 +134,11 @@ namespace UnityEngine
 
         internal static bool IsAwake(MonoBehaviour mb) => awoken.Contains(mb);
 
+        static bool building;
+
         internal static void Added(Component c)
         {
-            if (c is MonoBehaviour mb && c.gameObject.activeInHierarchy) Awaken(mb);
+            if (!building && c is MonoBehaviour mb && c.gameObject.activeInHierarchy) Awaken(mb);
         }
 
         static void Awaken(MonoBehaviour mb)
@@ -314,15 +316,21 @@ namespace UnityEngine
         {
             if (mode == LoadSceneMode.Single)
             {
-                foreach (var g in Objects.Where(g => g.transform.parent == null && g.scene != DontDestroyScene).ToArray()) DestroyNow(g);
+                foreach (var g in Objects.Where(g => g.transform.parent == null && Scenes.Contains(g.scene)).ToArray()) DestroyNow(g);
                 Scenes.Clear();
             }
             var scene = new Scene(name) { handle = ++sceneSerial };
             Scenes.Add(scene);
             var previous = CurrentScene;
             CurrentScene = scene;
+            building = true;
+            int first = Objects.Count;
             try { builders[name](); }
             catch (Exception e) { Debug.LogException(e); }
+            finally { building = false; }
+            // as a scene file does: every field is filled before the first Awake
+            foreach (var g in Objects.Skip(first).Where(g => g.activeInHierarchy).ToArray())
+                foreach (var mb in g.components.OfType<MonoBehaviour>().ToArray()) Awaken(mb);
             if (mode == LoadSceneMode.Additive && previous != null && Scenes.Contains(previous)) CurrentScene = previous;
             SceneManager.RaiseLoaded(scene, mode);
         }
