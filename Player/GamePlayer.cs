@@ -53,7 +53,7 @@ namespace Player
                 case "quit": return false;
                 case "show": Show(); return true;
                 case "click": Act<Button>(arg, b => b.Press() ? null : "not pressable"); break;
-                case "type": WithValue(arg, (name, text) => Type(name, text)); break;
+                case "type": WithValue(arg.Contains(' ') ? arg : arg + " ", (name, text) => Type(name, text)); break; // no text: empties the field
                 case "toggle": WithValue(arg, (name, v) => Act<Toggle>(name, t => { if (!t.IsInteractable()) return "not pressable"; t.isOn = v == "on"; return null; })); break;
                 case "pick": WithValue(arg, (name, v) => Act<Dropdown>(name, d => { d.value = int.Parse(v); return null; })); break;
                 case "slide": WithValue(arg, (name, v) => Slide(name, float.Parse(v, CultureInfo.InvariantCulture))); break;
@@ -87,8 +87,17 @@ namespace Player
             int index = 1;
             int hash = name.LastIndexOf('#');
             if (hash > 0 && int.TryParse(name.Substring(hash + 1), out index)) name = name.Substring(0, hash);
-            return Object.FindObjectsOfType<T>().Where(c => c.name == name).Skip(index - 1).FirstOrDefault();
+            return Visible<T>().Where(c => c.name == name).Skip(index - 1).FirstOrDefault();
         }
+
+        /// <summary>Active components not under a hidden canvas.</summary>
+        public static IEnumerable<T> Visible<T>() where T : Component =>
+            Object.FindObjectsOfType<T>().Where(c =>
+            {
+                for (var t = c.transform; t != null; t = t.parent)
+                    if (t.GetComponent<Canvas>() is Canvas canvas && !canvas.enabled) return false;
+                return true;
+            });
 
         static void Act<T>(string name, Func<T, string> act) where T : Component
         {
@@ -124,17 +133,30 @@ namespace Player
             for (int i = 0; i < 600 && SceneNames.FirstOrDefault() == scene; i++)
             {
                 if (walker == null || target == null) break;
-                if (agent != null) agent.destination = target.transform.position;
-                else walker.transform.position = target.transform.position;
+                // straight to a spot beside the target clear of the others: passing them would talk to them first
+                var spot = Beside(walker.gameObject, target.gameObject);
+                if (agent != null) agent.Warp(spot);
+                else walker.transform.position = spot;
                 Engine.Step();
             }
+        }
+
+        static Vector3 Beside(GameObject walker, GameObject target)
+        {
+            var others = Object.FindObjectsOfType<Collider>().Where(c => c.enabled && c.gameObject != walker && c.gameObject != target).ToArray();
+            for (int k = 0; k < 16; k++)
+            {
+                var p = target.transform.position + new Vector3((float)Math.Cos(k * Math.PI / 8), 0, (float)Math.Sin(k * Math.PI / 8)) * 1.5f;
+                if (others.All(c => new Vector3(c.transform.position.x - p.x, 0, c.transform.position.z - p.z).magnitude > c.radius + 1)) return p;
+            }
+            return target.transform.position;
         }
 
         /// <summary>What a player would read: active texts, pressable buttons, toggles, fields and the menu.</summary>
         public void Show()
         {
             Console.WriteLine($"== {string.Join(" + ", SceneNames)} ==");
-            foreach (var c in Object.FindObjectsOfType<Component>())
+            foreach (var c in Visible<Component>())
             {
                 switch (c)
                 {
@@ -142,8 +164,8 @@ namespace Player
                         Console.WriteLine($"{t.name}: {t.text}");
                         break;
                     case Button b when b.IsInteractable():
-                        var label = b.GetComponentsInChildren<Text>().Select(x => x.text).FirstOrDefault(x => x != "");
-                        Console.WriteLine(label == null ? $"[{b.name}]" : $"[{b.name}] {label}");
+                        var label = string.Join(" / ", b.GetComponentsInChildren<Text>().Select(x => x.text).Where(x => x != ""));
+                        Console.WriteLine(label == "" ? $"[{b.name}]" : $"[{b.name}] {label}");
                         break;
                     case Toggle g:
                         Console.WriteLine($"<{g.name}: {(g.isOn ? "on" : "off")}{(g.IsInteractable() ? "" : ", off limits")}>");

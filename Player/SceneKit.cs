@@ -68,9 +68,15 @@ namespace Player
         public static Object Part(Type type, string name, Transform parent)
         {
             if (type == typeof(GameObject)) return Obj(name, parent);
+            if (type == typeof(RectTransform))
+            {
+                var rect = new GameObject(name, typeof(RectTransform)).transform;
+                rect.SetParent(parent, false);
+                return rect;
+            }
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract) return null;
             var go = Obj(name, parent);
-            if (type == typeof(Transform) || type == typeof(RectTransform)) return go.transform;
+            if (type == typeof(Transform)) return go.transform;
             var c = go.AddComponent(type);
             switch (c)
             {

@@ -13,6 +13,7 @@ public class ClerkInfo : MonoBehaviour
     private void Start()
     {
         nav = GetComponent<NavMeshAgent>();
+        StartCoroutine(RandomMove());
     }
 
     /// <summary>

@@ -38,6 +38,7 @@ public class NPCInfo : MonoBehaviour
                 target.color = new Color(1f, 0.5f, 0f, 1.0f);
             }
         }
+        StartCoroutine(RandomMove());
     }
 
     private void ChangeWaypoint()

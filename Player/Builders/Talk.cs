@@ -72,6 +72,9 @@ namespace Player
 
     static class TalkScene
     {
+        /// <summary>The talk mixer asset: the same one every time the scene loads.</summary>
+        static readonly UnityEngine.Audio.AudioMixer TalkMixer = new UnityEngine.Audio.AudioMixer();
+
         [SceneBuilder("talk")]
         static void Build()
         {
@@ -80,9 +83,10 @@ namespace Player
             driver.Parser = parser;
             driver.Ceo = parser.CeoCharacter.Add<DynamicCharacter>();
             driver.Npc = parser.NpcCharacter.Add<DynamicCharacter>();
+            Make<UICanceller>("UICanceller");
             var volume = Make<SoundVolumeConfigurator>("SoundVolumeConfigurator");
             volume.VolumeGraph = AnimationCurve.Linear(0, 0, 1, 1);
-            volume.TalkMixer = new UnityEngine.Audio.AudioMixer();
+            volume.TalkMixer = TalkMixer;
         }
     }
 }

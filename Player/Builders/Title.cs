@@ -19,6 +19,10 @@ namespace Player.Builders
     {
         public CompanyInit Init;
         public Flowchart Chart;
+        public Button TapButton;
+
+        /// <summary>The open terms image covers the tap behind it, as the modal does on a screen.</summary>
+        void Update() => TapButton.interactable = !Init.TermOfServiceImage.activeSelf;
 
         public void Tap()
         {
@@ -37,7 +41,8 @@ namespace Player.Builders
             Kept<ADGBannerManager>("ADGBannerManager", m =>
             {
                 m.TopBanner = new ADGBannerProperties();
-                m.BottomBanner = new ADGBannerProperties();
+                m.BottomBanner = new ADGBannerProperties { RealSize = new Vector2(320, 50), IsShow = true };
+                typeof(ADGBannerProperties).GetField("AndroidLocationID", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(m.BottomBanner, "10002");
                 m.RectangleBanner = new System.Collections.Generic.List<ADGRectangleProperties>();
                 m.InterstitialBanner = new System.Collections.Generic.List<ADGISProperties>();
             });
@@ -50,7 +55,7 @@ namespace Player.Builders
         {
             var p = new PurchaseProduct();
             void Set(string field, object value) => typeof(PurchaseProduct).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(p, value);
-            Set("_PurchaseProductId", "ticket5");
+            Set("_PurchaseProductId", "jp.co.talvera.games.programmer.hole.ticket");
             Set("_ProductType", ProductType.Consumable);
             Set("TargetFullName", typeof(global::Scenes.CompanyInfo.CompanyDetail).FullName);
             return p;
@@ -61,6 +66,7 @@ namespace Player.Builders
         {
             KeptHelpers();
             var init = Make<CompanyInit>("CompanyInit");
+            Make<UICanceller>("UICanceller");
             var root = init.transform;
             var chart = init.TitleFlowChart.AddComponent<Flowchart>();
             var flow = init.gameObject.AddComponent<TitleFlow>();
@@ -71,6 +77,7 @@ namespace Player.Builders
             var tap = init.ButtonImage.AddComponent<Button>();
             tap.enabled = false;
             tap.OnClick(flow, nameof(TitleFlow.Tap));
+            flow.TapButton = tap;
             init.TapStartText.AddComponent<Text>().text = "TAP TO START";
             init.TapStartText.SetActive(false);
 
@@ -85,6 +92,7 @@ namespace Player.Builders
             init.TermOfServiceImage.SetActive(false);
 
             init.NoAuthMessageText.transform.SetParent(init.PlayGamesDisconnect.transform, false);
+            init.NoAuthMessageText.text = (string)typeof(CompanyInit).GetField("NoAuthMessage", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             Button("DisconnectOk", init.PlayGamesDisconnect.transform, init, nameof(CompanyInit.DisconnectOkClick));
             init.LeaderBoardButton.OnClick(init, nameof(CompanyInit.LeaderBoardReference));
             Button("TwitterButton", root, init, nameof(CompanyInit.TwitterPost));

@@ -10,10 +10,11 @@ namespace Player.Builders
     static class WorldScene
     {
         /// <summary>The walking player and the camera above it, as World and TutorialWorld hold them.</summary>
-        public static GameObject Walker(Transform scene)
+        public static GameObject Walker(Transform scene, Vector3 start = default)
         {
             var player = Obj("Player", scene);
             player.tag = "Player";
+            player.transform.position = start;
             player.AddComponent<NavMeshAgent>();
             player.AddComponent<CapsuleCollider>().isTrigger = true;
             player.Add<MoveToClickPoint>().IsControll.SetActive(false);
@@ -21,7 +22,7 @@ namespace Player.Builders
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
             camera.AddComponent<CameraControl>();
-            camera.transform.position = new Vector3(0, 20, -5);
+            camera.transform.position = start + new Vector3(0, 20, -5);
             Obj("EventSystem", scene).AddComponent<EventSystem>();
             return player;
         }
@@ -39,13 +40,22 @@ namespace Player.Builders
             return npc;
         }
 
-        /// <summary>A name tag: follows its figure and shows the name and the chosen stat.</summary>
-        static GameObject NameTag(Transform prefabs)
+        /// <summary>A UI object placed on the screen (it has a RectTransform).</summary>
+        static GameObject UiObj(string name, Transform parent)
         {
-            var tag = Obj("NameTag", prefabs);
+            var go = new GameObject(name, typeof(RectTransform));
+            go.transform.SetParent(parent, false);
+            return go;
+        }
+
+        /// <summary>A name tag over a figure: the name, and below it the stat EasySwitch chose.</summary>
+        static GameObject NameTag(string name, Transform parent, out Text nameView, out Text paramView)
+        {
+            var tag = UiObj(name, parent);
             tag.AddComponent<Image>();
-            var follow = tag.Add<UIFollowTarget>();
-            tag.AddComponent<EmptynameToHide>().Name = follow.NameView;
+            nameView = Make<Text>("NameView", tag.transform);
+            paramView = Make<Text>("ParamView", tag.transform);
+            tag.AddComponent<EmptynameToHide>().Name = nameView;
             return tag;
         }
 
@@ -53,11 +63,15 @@ namespace Player.Builders
         static void Build()
         {
             var root = Obj("World").transform;
-            Walker(root).AddComponent<NPCRader>();
+            // the player starts in front of the desks; the clerk walks around its seat (SeatPos, never set: the origin)
+            Walker(root, new Vector3(0, 0, -9)).AddComponent<NPCRader>();
             var prefabs = Prefabs("World");
             var factory = Make<NPCFactory>("NPCFactory", root);
             factory.NPCObject = StaffFigure(prefabs);
-            factory.NPCInfoObject = NameTag(prefabs);
+            var staffTag = NameTag("NameTag", prefabs, out var nameView, out var paramView).AddComponent<UIFollowTarget>();
+            staffTag.NameView = nameView;
+            staffTag.ParamView = paramView;
+            factory.NPCInfoObject = staffTag.gameObject;
             factory.InfoDeployTo.gameObject.AddComponent<Canvas>();
             Button("EasySwitch", root, factory, nameof(NPCFactory.EasySwitch));
 
@@ -65,9 +79,10 @@ namespace Player.Builders
             clerk.tag = "Clerk";
             clerk.AddComponent<NavMeshAgent>();
             clerk.AddComponent<BoxCollider>();
-            clerk.transform.position = new Vector3(-6, 0.5f, 8);
-            var tag = Make<UIFollowClerkTarget>("ClerkTag", factory.InfoDeployTo);
-            tag.targetinfo = factory.Cleak;
+            var clerkTag = NameTag("ClerkTag", factory.InfoDeployTo, out nameView, out paramView).AddComponent<UIFollowClerkTarget>();
+            clerkTag.NameView = nameView;
+            clerkTag.ParamView = paramView;
+            clerkTag.targetinfo = factory.Cleak;
         }
     }
 }

@@ -42,8 +42,11 @@ public abstract class ADGBannerSlot<TSlot> where TSlot : ADGBannerSlot<TSlot>
 
     public static void hideADG() => IsShown = false;
 
-    // The banner has no place on a console screen; its margins are not drawn.
-    public static void changeMarginADG(int[] margin) { }
+    /// <summary>The margins the banner was last moved to (for tests).</summary>
+    public static int[] ShownMargin { get; private set; }
+
+    // The banner has no place on a console screen; its margins are kept, not drawn.
+    public static void changeMarginADG(int[] margin) => ShownMargin = margin;
 
     public static void finishADG()
     {

@@ -1,5 +1,5 @@
 // Stands in for the SocialConnector share plug-in: a post is printed (service, text, url, image path) and the
-// callback answers sent.
+// callback answers sent. The share app is in front meanwhile: the game is paused and resumed around it.
 using System;
 
 public static class SocialConnector
@@ -10,6 +10,7 @@ public static class SocialConnector
 
     public static void PostMessage(ServiceType type, string message, string url, string imagePath)
     {
+        UnityEngine.Engine.ApplicationPause(true);
         Console.WriteLine($"Post to {type}: {message?.TrimEnd()}");
         if (!string.IsNullOrEmpty(url))
         {
@@ -20,5 +21,6 @@ public static class SocialConnector
             Console.WriteLine($"  image: {imagePath}");
         }
         Callback?.Invoke(true, type, type.ToString());
+        UnityEngine.Engine.ApplicationPause(false);
     }
 }

@@ -49,7 +49,8 @@ namespace UnityEngine
         /// <summary>Destroys every object and forgets the scenes, for a fresh run in the same process.</summary>
         public static void Reset()
         {
-            foreach (var g in Objects.ToArray()) DestroyNow(g);
+            // Objects made while tearing down (a singleton's Instance read in OnDestroy) go too.
+            for (int i = 0; i < 3 && Objects.Count > 0; i++) foreach (var g in Objects.ToArray()) DestroyNow(g);
             Objects.Clear(); Routines.Clear(); awoken.Clear(); toStart.Clear(); toDestroy.Clear(); toLoad.Clear();
             Scenes.Clear(); Errors.Clear();
             CurrentScene = new Scene("Init");
@@ -83,6 +84,9 @@ namespace UnityEngine
         }
 
         public static void Step(int frames) { for (int i = 0; i < frames; i++) Step(); }
+
+        /// <summary>The app goes to the background (true) or comes back (false), as when another app is open.</summary>
+        internal static void ApplicationPause(bool pause) { foreach (var mb in Behaviours()) Message(mb, "OnApplicationPause", pause); }
 
         /// <summary>True when no scene load, start or destruction is pending.</summary>
         public static bool Idle => toLoad.Count == 0 && toStart.Count == 0 && toDestroy.Count == 0;

@@ -70,7 +70,7 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
-        public GameObject(string name, params Type[] components) : this(name, false)
+        public GameObject(string name, params Type[] components) : this(name, Array.IndexOf(components, typeof(RectTransform)) >= 0)
         {
             foreach (var t in components) AddComponent(t);
         }
@@ -99,7 +99,7 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
-            if (type == typeof(Transform) && transform != null) return transform;
+            if (typeof(Transform).IsAssignableFrom(type) && type.IsInstanceOfType(transform)) return transform;
             var c = (Component)Activator.CreateInstance(type);
             c.gameObject = this;
             if (c is Transform t && transform != null) { }

@@ -49,6 +49,7 @@ namespace Talvera.Ad.ADG.Banner{
             // The canvas is only read once, for its x scale. The reference is dropped afterwards
             // and later calls never read it.
             Canvas = null;
+            Disable = false;
             
             //上部広告の初期設定
             ADGUnitySDK.AdType = AdSizeType.FREE.ToString();
@@ -187,10 +188,6 @@ namespace Talvera.Ad.ADG.Banner{
                 // objects can finish their init before the load/dismiss/load sequence.
                 StartCoroutine(InitializeAsync());
             }
-            
-            // Stays true until every slot is configured. Until then, every Show call and
-            // HideInterADG do nothing, including the Show calls made earlier in this method.
-            Disable = false;
         }
 
         private System.Collections.IEnumerator InitializeAsync(){
