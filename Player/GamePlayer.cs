@@ -160,7 +160,7 @@ namespace Player
             {
                 switch (c)
                 {
-                    case Text t when t.enabled && t.text != "" && t.GetComponentInParent<Button>() == null:
+                    case Text t when t.enabled && t.text != "" && !(t.GetComponentInParent<Button>() is Button pressable && pressable.IsInteractable()):
                         Console.WriteLine($"{t.name}: {t.text}");
                         break;
                     case Button b when b.IsInteractable():

@@ -295,9 +295,9 @@ public class NPCFactory : MonoBehaviour
             }
         }
         if(hint==null){
-            if(calendar.Month==7 || calendar.Month<12 ){
+            if(calendar.Month==7 || calendar.Month==12 ){
                 if(calendar.WeekOfMonth==4){
-                    if(npcs.Where(e=>e.Value.Status==StatusType.Work && e.Value.Salary<20).Any()){
+                    if(npcs.Where(e=>e.Value.Status==StatusType.Work && e.Value.Bonus==0).Any()){
                         hint="業務に就いたのに\n賞与がゼロの人がいますよ";
                     }
                 }

@@ -5,6 +5,8 @@ using static Player.SceneKit;
 
 namespace Player.Builders
 {
+    /// <summary>The company menu's screens: company detail with its ad and buy dialogs, the org tree, the
+    /// recruit settings.</summary>
     static class CompanyScenes
     {
         /// <summary>Moves the texts into a dialog and adds its buttons.</summary>
@@ -49,21 +51,14 @@ namespace Player.Builders
             return bar;
         }
 
-        static RectTransform Rect(string name, Transform parent)
-        {
-            var rect = (RectTransform)new GameObject(name, typeof(RectTransform)).transform;
-            rect.SetParent(parent, false);
-            return rect;
-        }
-
         [SceneBuilder("OrgTree")]
         static void BuildOrgTree()
         {
             var prefabs = Prefabs("OrgTree");
             var tree = Obj("OrgTree").AddComponent<OrgTree>();
-            tree.ScrollContent = Rect("ScrollContent", tree.transform);
+            tree.ScrollContent = (RectTransform)Part(typeof(RectTransform), "ScrollContent", tree.transform);
             tree.NpcBar = NpcBar(prefabs, tree);
-            tree.Container = Rect("Container", prefabs).gameObject;
+            tree.Container = ((RectTransform)Part(typeof(RectTransform), "Container", prefabs)).gameObject;
         }
 
         [SceneBuilder("RecruitDetail")]

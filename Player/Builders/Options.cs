@@ -27,7 +27,7 @@ namespace Player.Builders
 
     static class OptionsScenes
     {
-        /// <summary>A list row template: the view with its texts, the given labels and a button that calls View.</summary>
+        /// <summary>A list row template: the view with its texts and a button that calls View.</summary>
         static T Row<T>(string name, Transform prefabs, string button) where T : MonoBehaviour
         {
             var row = Make<T>(name, prefabs);

@@ -34,6 +34,8 @@ namespace UnityEngine.Events
                 if (target == null) continue;
                 var callArgs = args.Length > 0 ? args : hasArg ? new[] { dynamicArg } : new object[0];
                 var m = Engine.FindMethod(target.GetType(), method, callArgs.Length);
+                // A method without parameters can be wired to an event that has one, as in the editor.
+                if (m == null && args.Length == 0 && hasArg && (m = Engine.FindMethod(target.GetType(), method, 0)) != null) callArgs = new object[0];
                 if (m == null) { Debug.LogError($"{target.GetType().Name} has no method {method}"); continue; }
                 Engine.Call(target, m, callArgs.Select((a, i) => a == null ? null : Convert(a, m.GetParameters()[i].ParameterType)).ToArray());
             }

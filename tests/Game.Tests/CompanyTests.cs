@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using GameCore.Data;
 using GameCore.Define;
-using Scenes.CompanyInfo;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
@@ -17,8 +16,7 @@ namespace Game.Tests
         static Harness NewGame()
         {
             var h = new Harness().Start();
-            UnityEngine.SceneManagement.SceneManager.LoadScene("World");
-            h.Player.Settle();
+            h.Run("toggle TermOfServiceToggle on", "toggle PrivacyPolicyToggle on", "click AgreeAndStartButton", "click ButtonImage", "click MainExecute");
             Assert.Equal("World+MainUI", h.Scene);
             return h;
         }
@@ -34,7 +32,7 @@ namespace Game.Tests
             var co = Harness.Company;
             var shown = Open(h, "CompanyDetailButton");
             Assert.Contains("CompanyText: サンプルシステム", shown);
-            Assert.Contains("NameText: 社長", shown);
+            Assert.Contains($"NameText: {co.Name}", shown);
             Assert.Contains("MemberNumText: 4", shown);
             Assert.Contains($"CharismaText: {co.Charisma.Lv}/15", shown);
             Assert.Contains($"SalesText: {co.Sales.Lv}/15", shown);
@@ -172,11 +170,134 @@ namespace Game.Tests
             Assert.Equal(ElementaryType.Permit, co.MyRecruit.Elementary);
             Assert.True(co.MyRecruit.ExperiencePreferred);
 
-            // The last week of the month: working through to the week end is the month end.
-            for (int i = 0; i < 15; i++) co.MyCalendar.nextDay();
-            h.Run("click ActionMenu", "click RestWorkButton", "choose 1");
-            Assert.Equal(2, co.MyCalendar.Month);
+            co.Money = 1000;
+            MonthEnd(h);
             Assert.Contains(co.FreeNpcs.Values, n => n.HireReason == "エンジニアチャレンジ");
+            Assert.True(co.MyRecruit.EngineerCharenge);
+            h.NoExceptions();
+        }
+
+        /// <summary>From the last week of the month, the rest work's "work through to the week end".</summary>
+        static void MonthEnd(Harness h)
+        {
+            for (int i = 0; i < 15; i++) Harness.Company.MyCalendar.nextDay();
+            h.Run("click ActionMenu", "click RestWorkButton", "choose 1");
+            Assert.Equal(2, Harness.Company.MyCalendar.Month);
+        }
+
+        // ---- the rules the jobs rest on ----
+
+        [Fact]
+        public void DetailShowsLevelRequirementsInIsbnModeAndStretchesTheCreditBar()
+        {
+            using var h = NewGame();
+            var co = Harness.Company;
+            co.IsbnMode = true;
+            co.Credit = 20;
+            var shown = Open(h, "CompanyDetailButton");
+            Assert.Contains($"CharismaLabel: {co.Charisma.Lv}-", shown);
+            Assert.Contains($"CharismaText: {co.Charisma.NextLvReq}", shown);
+            Assert.Contains($"TechnologyText: {co.Technology.NextLvReq}", shown);
+            Assert.DoesNotContain("/15", shown);
+            Assert.Contains("CreditText: 20/20", shown);
+            Assert.Equal(1f, GameObject.Find("CreditPoint").GetComponent<RectTransform>().anchorMax.x);
+            Assert.Contains("DebtLimitText: 3050万", shown);
+            h.NoExceptions();
+        }
+
+        [Fact]
+        public void AdButtonNeedsFewerThanTenTicketsAndBuyButtonFewerThanTwoCharged()
+        {
+            using var h = NewGame();
+            var co = Harness.Company;
+            co.MyCalendar.Tickets = 10;
+            co.MyCalendar.ChargedTickets = 1;
+            var shown = Open(h, "CompanyDetailButton");
+            Assert.DoesNotContain("[AdViewButton]", shown);
+            Assert.Contains("[ChargeButton]", shown);
+            co.MyCalendar.Tickets = 9;
+            Assert.Contains("[AdViewButton]", h.Run("wait 0.2", "show"));
+
+            co.MyCalendar.ChargedTickets = 2;
+            Assert.DoesNotContain("[ChargeButton]", h.Run("click WorldButton", "click CompanyMenu", "click CompanyDetailButton", "show"));
+            h.NoExceptions();
+        }
+
+        [Fact]
+        public void AdRewardCountsOncePerMovieOnlyWhileThePanelIsOpen()
+        {
+            using var h = NewGame();
+            var co = Harness.Company;
+            Open(h, "CompanyDetailButton");
+            // Cancelling the dialog gives nothing.
+            Assert.Contains("TicketNum: 0枚", h.Run("click AdViewButton", "click AdViewCloseButton", "show"));
+            // Opened a second time, the panel still adds one ticket a movie.
+            h.Run("click WorldButton", "click CompanyMenu", "click CompanyDetailButton", "click AdViewButton", "click AdViewExecuteButton");
+            Assert.Equal(1, co.MyCalendar.Tickets);
+            // A movie finished after the panel closed adds nothing.
+            h.Run("click WorldButton");
+            Talvera.Ad.ADG.Movie.ADGMovieManager.Instance.Show(null);
+            h.Run("wait 1");
+            Assert.Equal(1, co.MyCalendar.Tickets);
+            h.NoExceptions();
+        }
+
+        [Fact]
+        public void OrgTreeLeafRoleCountsZeroAndDeeperRowsGetLighter()
+        {
+            using var h = NewGame();
+            var co = Harness.Company;
+            Nest(co);
+            var (a, b, c) = (co.Npcs.Values.First(n => n.Name == "Ａ田"), co.Npcs.Values.First(n => n.Name == "Ｂ山"), co.Npcs.Values.First(n => n.Name == "Ｃ川"));
+            a.RelationalID = new Guid[0];
+            c.Roll = RollType.Leader;
+            co.Hierarchy = HierarchyIndex.Parse(co.Npcs);
+            var shown = h.Run("click CompanyMenu", "click OrgTreeButton", "click OpenButton", "click OpenButton#2", "show");
+            Assert.Contains("NameText: 　　　　Ｃ川 　" + RollName.getName(RollType.Leader), shown);
+            Assert.Contains("CountText: 0人", shown);
+            Assert.DoesNotContain("RelationMark: *", shown);
+            // Ａ田 and Ｂ山 open; Ｃ川 has no button.
+            Assert.Equal(2, Player.GamePlayer.Visible<Button>().Count(x => x.name == "OpenButton"));
+
+            Color Row(string name) => Player.GamePlayer.Visible<Text>().First(t => t.name == "NameText" && t.text.Contains(name)).transform.parent.GetComponent<Image>().color;
+            var step = new Color(0.16f, 0.12f, 0.04f);
+            Assert.Equal(Row("Ａ田") + step, Row("Ｂ山"));
+            Assert.Equal(Row("Ａ田") + step + step, Row("Ｃ川"));
+            h.NoExceptions();
+        }
+
+        [Fact]
+        public void RecruitScreenShowsSavedRadioAndCloseKeepsTheSettings()
+        {
+            using var h = NewGame();
+            var r = Harness.Company.MyRecruit;
+            r.Elementary = ElementaryType.Cannot;
+            r.MemberExtend = true;
+            var shown = Open(h, "RecruitButton");
+            Assert.Contains("<CannotToggle: on>", shown);
+            Assert.Contains("<WelcomeToggle: off>", shown);
+            Assert.Contains("<ExtendToggle: on>", shown);
+
+            h.Run("toggle WelcomeToggle on", "toggle ExtendToggle off", "click CloseButton");
+            Assert.Equal("World+MainUI", h.Scene);
+            Assert.Equal(ElementaryType.Cannot, r.Elementary);
+            Assert.True(r.MemberExtend);
+
+            h.Run("click CompanyMenu", "click RecruitButton", "toggle WelcomeToggle on", "toggle ExtendToggle off", "click ApplyButton");
+            Assert.Equal(ElementaryType.Welcome, r.Elementary);
+            Assert.False(r.MemberExtend);
+            h.NoExceptions();
+        }
+
+        [Fact]
+        public void EngineerChallengeStopsAtTheMonthEndWhenFundsRunShort()
+        {
+            using var h = NewGame();
+            var co = Harness.Company;
+            h.Run("click CompanyMenu", "click RecruitButton", "toggle MyHomepageToggle off", "toggle EngineerCharengeToggle on", "click ApplyButton");
+            MonthEnd(h);
+            Assert.False(co.MyRecruit.EngineerCharenge);
+            Assert.DoesNotContain(co.FreeNpcs.Values, n => n.HireReason != "");
             h.NoExceptions();
         }
     }

@@ -98,6 +98,8 @@ namespace Game.Tests
             Assert.False(ADGUnitySDK.IsShown);
             m.ShowADG(ADGBannerManager.ADGType.Top);
             Assert.True(ADGUnitySDK.IsShown);
+            m.ShowADG(ADGBannerManager.ADGType.Top);
+            Assert.Equal(0, m.TopBanner.NowSpan);
             m.HideADG();
             Assert.False(ADGUnitySDK.IsShown || ADGBottom.IsShown);
             m.ShowADG(ADGBannerManager.ADGType.Bottom);

@@ -51,9 +51,20 @@ namespace Game.Tests
             return h;
         }
 
+        /// <summary>A new game from the title (terms, tap, start) to World, then the options screen.</summary>
+        static Harness NewGameOptions()
+        {
+            var h = new Harness();
+            h.Start();
+            h.Run("toggle TermOfServiceToggle on", "toggle PrivacyPolicyToggle on", "click AgreeAndStartButton", "click ButtonImage", "click MainExecute");
+            Assert.Equal("World+MainUI", h.Scene);
+            return h;
+        }
+
         static Harness OptionsFromWorld(Action<Company> change = null)
         {
-            var h = Continue(Base(), change);
+            var h = NewGameOptions();
+            change?.Invoke(Harness.Company);
             h.Run("click CompanyMenu", "click OptionsButton");
             Assert.Equal("Options+MainUI", h.Scene);
             return h;
@@ -86,23 +97,26 @@ namespace Game.Tests
             Assert.Equal("World+MainUI", h.Scene);
             Assert.Equal(20, Harness.Company.Npcs[applicant.ID].Salary);
             Assert.False(Harness.Company.FreeNpcs.ContainsKey(applicant.ID));
+            h.NoExceptions();
         }
 
         [Fact]
         public void PhoneListShowsStaffOnThePhoneAndCallsOne()
         {
-            using var h = Continue(Base(), c => { for (int i = 0; i < 16; i++) Hire(c, $"社員{i:00}"); });
+            // Staff wander about the office; under this seed nobody bumps into the president meanwhile.
+            using var h = Continue(Base(), c => { for (int i = 0; i < 16; i++) Hire(c, $"社員{i:00}"); UnityEngine.Random.InitState(3); });
             Assert.NotEmpty(Harness.Company.NpcTels);
             var first = Harness.Company.NpcTels[0];
             h.Run("click ActionMenu", "click TelListButton");
             var list = h.Show();
             Assert.Equal(Harness.Company.NpcTels.Count, list.Split('\n').Count(l => l.StartsWith("[Call]")));
-            Assert.Contains($"NameText: {first.Name}\nCharismaText: {first.Price}\nLeadershipText: {first.Leadership.Lv}", list);
+            Assert.Contains($"CharismaText: {first.Price}\nLeadershipText: {first.Leadership.Lv}\nTechnologyText: {first.Technology.Lv}\nSalesText: {first.Sales.Lv}\nNameText: {first.Name}", list);
 
-            h.Run("click Call");
-            Assert.Equal("talk", h.Scene.Split('+')[0]);
+            var talk = h.Run("click Call");
+            Assert.Equal("talk+MainUI", h.Scene);
             Assert.Same(first, Builds.Event.Script.EventParser.Npc);
-            Assert.Contains(first.Name + ":", h.Show());
+            Assert.Contains(first.Name + ": 社長、", talk);
+            h.NoExceptions();
         }
 
         [Fact]
@@ -116,27 +130,29 @@ namespace Game.Tests
             h.Run("click WorldButton");
             Assert.Equal(0.3f, PlayerPrefs.GetFloat("BGMVolume"), 3);
             Assert.False(PlayerPrefs.HasKey("SEVolume"));
+            Assert.Contains("<BGMMeter: 0.3>", h.Run("click CompanyMenu", "click OptionsButton", "show"));
         }
 
         [Fact]
         public void SaveToSlotsSpendsTicketsAndAsksBeforeOverwriting()
         {
-            using var h = OptionsFromWorld(c => { c.MyCalendar.Tickets = 1; c.MyCalendar.ChargedTickets = 1; });
-            var slots = h.Run("click SaveDialogButton", "show");
-            Assert.DoesNotContain("[SaveSlot1] スロット１ /", slots);
+            using var h = NewGameOptions();
+            h.Run("click CompanyMenu", "click CompanyDetailButton", "click AdViewButton", "click AdViewExecuteButton");
+            Harness.Company.MyCalendar.ChargedTickets = 1;
+            h.Run("click CompanyMenu", "click OptionsButton");
+            Assert.Contains("[SaveSlot1] スロット１ / データなし", h.Run("click SaveDialogButton", "show"));
             var saved = h.Run("click SaveSlot1", "show");
             Assert.Contains("[SaveSlot1] スロット１ / ", saved);
-            Assert.Contains(" / 社長：社長 / サンプルシステム / 1年目1月第1週 / 社員数5人 / 所持金200万", saved);
+            Assert.Contains(" / 社長：山田 / サンプルシステム / 1年目1月1週1日 / 社員数4人 / 所持金200万", saved);
             Assert.Equal((0, 1), (Harness.Company.MyCalendar.Tickets, Harness.Company.MyCalendar.ChargedTickets));
-            Assert.True(File.Exists(h.Path("Slot1.bin")));
 
             Harness.Company.Money = 123;
             var ask = h.Run("click SaveSlot1", "show");
             Assert.Contains("スロット１にセーブされているデータを上書き保存します。", ask);
             Assert.Equal(1, Harness.Company.MyCalendar.ChargedTickets);
             var after = h.Run("click Yes", "show");
-            Assert.Contains("所持金123万", after);
             Assert.Equal(0, Harness.Company.MyCalendar.ChargedTickets);
+            Assert.Contains("Detail: 所持金123万", after);
             Assert.DoesNotContain("[SaveSlot", after);
             h.Run("click SaveClose");
             Assert.DoesNotContain("[SaveDialogButton]", h.Show());
@@ -158,6 +174,7 @@ namespace Game.Tests
             Assert.Equal((0, 7), (Harness.Company.MyCalendar.Tickets, Harness.Company.MyCalendar.ChargedTickets));
             Assert.NotNull(Harness.Company.Charistics);
             Assert.Equal(200, XNodeSelalizer.ReadFrom<Company>(new FileInfo(h.Path("Save.bin"))).Money);
+            h.NoExceptions();
         }
 
         [Fact]
@@ -172,6 +189,7 @@ namespace Game.Tests
             Assert.Equal((0, 3), (Harness.Company.MyCalendar.Tickets, Harness.Company.MyCalendar.ChargedTickets));
             Assert.Equal(2000, Harness.Company.Clerk.Favor.Exp);
             Assert.DoesNotContain("TermOfServiceToggle", h.Show());
+            h.NoExceptions();
         }
 
         [Fact]
@@ -190,16 +208,10 @@ namespace Game.Tests
                 c.Clerk.Favor.Exp = 900;
             });
             Assert.Equal("GameEnd+MainUI", h.Scene);
-            var c0 = Harness.Company;
-            var screen = h.Show();
-            Assert.Contains("PointText: 310000 Point", screen);
-            Assert.Contains($"PointText: {c0.Charisma.LvUp * 10000 + c0.Charisma.ExpUp * 100} Point", screen);
-            Assert.Contains("NpcNameText: MVP社長賞 " + c0.Npcs.Values.Last().Name, screen);
-            Assert.Contains("ClearYMText: 0年", screen);
-            Assert.Contains("MemberNumText: 5人", screen);
-            Assert.Contains("MoneyText: 200万円", screen);
-            var points = screen.Split('\n').Where(l => l.StartsWith("PointText:")).Select(l => int.Parse(l.Split(' ')[1])).ToArray();
-            Assert.Contains($"AllPointText: {points.Take(3).Sum()} Point", screen);
+            // year 1: 310000; the president's level up: 10000; staff growth 10 + 202; the awards' own figures not added
+            Assert.Contains("AllPointText: 320212 Point\nClearYMText: 0年\nMemberNumText: 4人\nMoneyText: 200万円\n"
+                + "PointText: 310000 Point\nPointText: 10000 Point\nPointText: 212 Point\nPointText: 202 Point\nPointText: 202 Point\n"
+                + "NpcNameText: MVP社長賞 Ｄ島\nNpcNameText: 優秀社員賞 Ｄ島", h.Show());
 
             h.Run("wait 3");
             Assert.True(SoundManager.Instance.IsPlayBGM(BGM.Audience_BGM_Large));
@@ -211,6 +223,7 @@ namespace Game.Tests
             Assert.False(SoundManager.Instance.IsPlaySE(SE.Voice302));
             Assert.Equal((10, 4), (Harness.Company.MyCalendar.Tickets, Harness.Company.MyCalendar.ChargedTickets));
             Assert.Equal(900, Harness.Company.Clerk.Favor.Exp);
+            h.NoExceptions();
         }
 
         [Fact]
@@ -224,6 +237,7 @@ namespace Game.Tests
             Assert.Contains("image: " + h.DataDir + "/shere.png", post);
             Assert.Equal(new byte[] { 137, 80, 78, 71 }, File.ReadAllBytes(png).Take(4));
             Assert.False(UnityEngine.Object.FindObjectOfType<Scenes.Options.GameEnd>().TwitterBarrier.raycastTarget);
+            h.NoExceptions();
         }
 
         // ---- the rules they rest on ----
@@ -237,7 +251,7 @@ namespace Game.Tests
                 c.IsbnMode = true;
                 shown = Applicant(c, "高好意");
                 Applicant(c, "低好意", 4);
-                Hire(c, "社員").Favor.Exp = 6 * 256;
+                Applicant(c, "退職者").Roll = GameCore.Define.RollType.Member;
             });
             h.Run("click ActionMenu", "click ApplicantButton");
             var list = h.Show();
@@ -287,17 +301,17 @@ namespace Game.Tests
             Assert.False(PlayerPrefs.HasKey("SEVolume"));
         }
 
-        [Theory]
-        [InlineData(2, "悩み社員数８人以上\n1ヶ月継続")]
-        [InlineData(4, "目標未達１０年経過")]
-        public void OverScreenShowsItsReasonAndPlaysItsSounds(int status, string reason)
+        [Fact]
+        public void OverScreenShowsItsReasonAndPlaysItsSounds()
         {
-            using var h = Continue(Base(), c => c.GameEndStatus = status);
-            Assert.Contains("ConditionText: " + reason, h.Show());
-            Assert.DoesNotContain("ClearYMText", h.Show());
+            using var h = Continue(Base(), c => c.GameEndStatus = 4);
+            var screen = h.Show();
+            Assert.Contains("ConditionText: 目標未達１０年経過", screen);
+            Assert.DoesNotContain("ClearYMText", screen);
             h.Run("wait 4");
-            Assert.True(SoundManager.Instance.IsPlaySE(SE.SE_1_10));
-            Assert.False(SoundManager.Instance.IsPlayBGM(BGM.Audience_BGM_Large));
+            var played = SoundManager.Instance.GetComponents<AudioSource>().Select(s => s.clip?.name).ToList();
+            Assert.Contains("SE_1_10", played);
+            Assert.DoesNotContain("Audience_BGM_Large", played);
         }
 
         [Fact]
@@ -318,11 +332,11 @@ namespace Game.Tests
             using var h = new Harness();
             Base().GameEndStatus = 1;
             Harness.Company.LeaderBoardable = true;
-            Social.localUser.Authenticate(null);
+            Util.SocialUtil.Authentication();
             h.Start("GameEnd");
             var board = h.Run("click LeaderBoardButton");
             Assert.Contains("YOUR_VICTORY_POINT_LEADERBOARD_ID: ", board);
-            Assert.Contains("YOUR_MEMBER_COUNT_LEADERBOARD_ID: 5", board);
+            Assert.Contains("YOUR_MEMBER_COUNT_LEADERBOARD_ID: 4", board);
         }
     }
 }

@@ -456,7 +456,7 @@ namespace Scenes.Member
 			// The sign and size of this enum difference drive loyalty. A positive difference gives
 			// +5 per step, so 2 steps gives +10. A negative difference gives -30 per step, so -1
 			// gives -30.
-			int num = Npc.Roll - rollType;
+			int num = (byte)Npc.Roll - (byte)rollType;
 			if (num != 0)
 			{
 				if (num > 0)
