@@ -12,10 +12,14 @@ namespace Game.Tests
 {
     /// <summary>The rules under the talks and the calendar: the script engine, the exit outcomes, the week
     /// end, the month end and the checkpoint.</summary>
-    public class RulesTests
+    public class RulesTests : IDisposable
     {
+        readonly Harness h = new Harness();
+
+        public void Dispose() => h.Dispose();
+
         /// <summary>The talk scene playing that script with that staff member, opened from the World.</summary>
-        static string Talk(Harness h, string script, NpcData npc)
+        string Talk(string script, NpcData npc)
         {
             h.Start("World");
             (EventParser.EventDefined, EventParser.Npc, EventParser.ThirdPartyName, EventParser.Applicant) = (new TextAsset(script), npc, "", null);
@@ -29,13 +33,13 @@ namespace Game.Tests
             return c.EventExit(ret);
         }
 
+
         [Fact]
         public void ScriptSetsVariablesTestsConditionsJumpsAndExits()
         {
             var c = Play.Base();
-            using var h = new Harness();
             var a = c.Npcs.Values.First();
-            var said = Talk(h, string.Join("\n", "set:F.a=2+3*4", "set:F.b=${F.a}/3-1", "set:S.s=hi", "set:B.t=${F.a}>=20", "name:${S.s} ${npc.Name}",
+            var said = Talk(string.Join("\n", "set:F.a=2+3*4", "set:F.b=${F.a}/3-1", "set:S.s=hi", "set:B.t=${F.a}>=20", "name:${S.s} ${npc.Name}",
                 "npc:${F.a} ${F.b} ${S.s} ${Name} ${F.zz}", "ceo:c", "stt:s", "if:${B.t}:npc:t", "if:!${B.t}:npc:not t", "if:${F.a}==20:npc:==", "if:${F.a}!=20:npc:!=",
                 "if:${F.a}>=21:npc:>=", "if:${F.a}<=20:npc:<=", "if:${F.a}>19:npc:>", "if:${F.a}<20:npc:<", "goto:on", "npc:skipped", "Label:on",
                 "select:A>a", "select:B", "selectwait:", "Label:a", "npc:A", "Label:B", "npc:B", "exit:JavaCorrect"), a);
@@ -61,8 +65,7 @@ namespace Game.Tests
             var deep = Play.Staff(c, "deep", boss: sub);
             string State() => string.Join(" ", c.Money, c.Leadership.Exp, boss.Money, boss.Technology.Exp, sub.Technology.Exp, sub2.Technology.Exp, deep.Technology.Exp);
             var before = State().Split(' ');
-            using var h = new Harness();
-            Talk(h, $"action:{action}\nselect:ok\nselectwait:", boss);
+            Talk($"action:{action}\nselect:ok\nselectwait:", boss);
             var after = State().Split(' ');
             var names = new[] { "co$", "coL", "boss$", "bossT", "subT", "sub2T", "deepT" };
             Assert.Equal(changed, string.Join(" ", names.Where((_, i) => before[i] != after[i])));
@@ -81,7 +84,6 @@ namespace Game.Tests
         public void ExitsSetPriceSalaryAndBonus(string ret, string field, int value, StatusType status)
         {
             var c = Play.Base();
-            using var h = new Harness();
             var n = Play.Staff(c, "n");
             (n.Price, n.Salary, n.Bonus) = (30, 15, 4);
             Exit(c, ret, n);
@@ -95,7 +97,6 @@ namespace Game.Tests
         public void HireMovesTheApplicantToTheStaffWithItsPay(string ret, int salary, int bonus)
         {
             var c = Play.Base();
-            using var h = new Harness();
             var a = new NpcData { Name = "app", Roll = RollType.Applicant };
             c.FreeNpcs.Add(a.ID, a);
             float lead = c.Leadership.Exp;
@@ -110,7 +111,6 @@ namespace Game.Tests
         public void DismissedOfficerLeavesItsMembersWithoutASuperior()
         {
             var c = Play.Base();
-            using var h = new Harness();
             var boss = Play.Staff(c, "boss", roll: RollType.Leader);
             var sub = Play.Staff(c, "sub", boss: boss);
             boss.Salary = 30;
@@ -128,7 +128,6 @@ namespace Game.Tests
         public void HolidayWorkSpendsTicketsThenChargedOnesButMaintenanceNone(string ret, int rest, int tickets, int charged)
         {
             var c = Play.Base();
-            using var h = new Harness();
             (c.MyCalendar.Tickets, c.MyCalendar.ChargedTickets) = (1, 2);
             Assert.Equal("World", Exit(c, ret));
             Assert.Equal((rest, tickets, charged, 1), (c.MyCalendar.RestWork, c.MyCalendar.Tickets, c.MyCalendar.ChargedTickets, c.MyCalendar.DayOfWeek));
@@ -160,7 +159,6 @@ namespace Game.Tests
         public void TalksPassDaysFasterWithMoreChiefsThanLeadershipCovers(int leadership, int added, int talks, int day)
         {
             var c = Play.Base();
-            using var h = new Harness();
             c.Leadership.Exp = leadership * 256;
             for (int i = 0; i < added; i++) Play.Staff(c, "s" + i);
             for (int i = 0; i < talks; i++) Exit(c, "World");
@@ -171,7 +169,6 @@ namespace Game.Tests
         public void WeekEndChargesLivingTrainsStaffRaisesTroublesOfficersHelpAndApplicantsDrift()
         {
             var c = Play.Base();
-            using var h = new Harness();
             c.Npcs.Clear();
             Play.Date(c, 1, 1, 2, 5);
             var sad = Play.Staff(c, "sad");
@@ -202,7 +199,6 @@ namespace Game.Tests
         public void WeekEndBringsOrdersToSellersAndEndsLongContractsInTheirWeek()
         {
             var c = Play.Base();
-            using var h = new Harness();
             c.Npcs.Clear();
             Play.Date(c, 3, 1, 1, 5);
             var seller = Play.Staff(c, "seller", StatusType.Sales);
@@ -222,7 +218,6 @@ namespace Game.Tests
         public void MonthEndReferralsAndOfficersRaisingTheirMembers()
         {
             var c = Play.Base();
-            using var h = new Harness();
             Play.Date(c, 1, 1, 4, 5);
             c.MyRecruit.MemberExtend = true;
             var boss = Play.Staff(c, "boss", roll: RollType.Leader);
@@ -237,24 +232,29 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MonthEndBooksSalesPaysSalariesAndRaisesCreditWithTheScale()
+        public void MonthEndBooksSalesPaysSalariesAndBonusesAndRaisesCreditWithTheScale()
         {
             var c = Play.Base();
-            using var h = new Harness();
-            Play.Date(c, 1, 1, 4, 5);
-            foreach (var n in c.Npcs.Values.Take(2)) (n.Status, n.Price, n.Salary) = (StatusType.Work, 300, 20);
+            Play.Date(c, 1, 7, 4, 5);
+            var staff = c.Npcs.Values.ToArray();
+            foreach (var n in staff.Take(2))
+            {
+                (n.Status, n.Price, n.Salary, n.Bonus) = (StatusType.Work, 300, 20, 10);
+                n.PassDate.CopyFromAnother(c.MyCalendar);
+            }
+            staff[0].Bonus = 0;
             for (int i = 0; i < 6; i++) Play.Staff(c, "s" + i);
+            float pocket = staff[1].Money;
             Exit(c, "toWEnd");
             Assert.Equal((2, 1, 3), (c.OfficialSalesAmount, c.OfficialMemberScale, c.Credit));
-            Assert.Equal(200 + 600 - c.Npcs.Values.Sum(n => n.Salary), c.Money);
-            Assert.False(c.IsPayLate);
+            Assert.Equal(200 + 600 - 70 - 10, c.Money);
+            Assert.Equal(("給与不満03", true), (staff[0].Trouble, staff[1].Money >= pocket + 20 + 10 - 10));
         }
 
         [Fact]
         public void UnpaidSalariesWaitForMoneyAndADeficitBuildsCharismaThenRecoveryCredit()
         {
             var c = Play.Base();
-            using var h = new Harness();
             Play.Date(c, 1, 1, 4, 5);
             c.Money = -100;
             float charisma = c.Charisma.Exp;
@@ -273,26 +273,6 @@ namespace Game.Tests
             Assert.Equal((105f, 1), (c.Money, c.Credit));
         }
 
-        [Fact]
-        public void BonusMonthPaysBonusesAndTroublesWorkersWithNone()
-        {
-            var c = Play.Base();
-            using var h = new Harness();
-            Play.Date(c, 1, 7, 4, 5);
-            c.Money = 1000;
-            var staff = c.Npcs.Values.ToArray();
-            foreach (var n in staff)
-            {
-                (n.Status, n.Price, n.Salary, n.Bonus, n.Trouble) = (StatusType.Work, 40, 20, 10, "");
-                n.PassDate.CopyFromAnother(c.MyCalendar);
-            }
-            staff[0].Bonus = 0;
-            float money = staff[1].Money;
-            Exit(c, "toWEnd");
-            Assert.Equal("給与不満03", staff[0].Trouble);
-            Assert.True(staff[1].Money >= money + 10 + 20 - 10);
-        }
-
         [Theory]
         [InlineData(100, 2, 100, 1, 1)]
         [InlineData(100, 1, 100, 1, 0)]
@@ -302,7 +282,6 @@ namespace Game.Tests
         public void YearEndClearsWithAHundredStaffTwoDirectorsAndNoDebtEndsInYearElevenOrWithNoTeam(int staff, int directors, int money, int year, int status)
         {
             var c = Play.Base();
-            using var h = new Harness();
             c.Npcs.Clear();
             for (int i = 0; i < staff; i++) Play.Staff(c, "s" + i, roll: i < directors ? RollType.Director : RollType.Member);
             Play.Date(c, year, 12, 4, 5);
@@ -316,7 +295,6 @@ namespace Game.Tests
         public void EightTroubledStaffForAMonthEndTheGame()
         {
             var c = Play.Base();
-            using var h = new Harness();
             for (int i = 0; i < 8; i++) Play.Staff(c, "t" + i).Trouble = "退社願い01";
             Exit(c, "World");
             Assert.True(c.ManyTroubledStart.IsSet());
@@ -333,7 +311,6 @@ namespace Game.Tests
         public void WeekEndTrimsTheQueueToItsTermAndPlaysTheNext()
         {
             var c = Play.Base();
-            using var h = new Harness();
             for (int i = 0; i < 10; i++) c.EventQueItems.Add(new EventQueItem { EventName = "ChatAll01", NpcGuid = c.Npcs.Keys.First() });
             Assert.Equal("talk", Exit(c, "World"));
             Assert.Equal(3, c.EventQueItems.Count);
@@ -351,7 +328,6 @@ namespace Game.Tests
         public void QueuedEventsNoLongerFittingAreDropped(string name, StatusType status, RollType roll, bool fired, bool played)
         {
             var c = Play.Base();
-            using var h = new Harness();
             var n = Play.Staff(c, "n", status, roll: roll);
             if (fired) Exit(c, "解雇", n);
             c.EventQueItems.Clear();

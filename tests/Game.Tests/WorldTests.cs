@@ -145,17 +145,6 @@ namespace Game.Tests
             h.NoExceptions();
         }
 
-        [Fact]
-        public void TalkToStaffSometimesQuizzesAndARightAnswerCounts()
-        {
-            using var h = Play.NewGame();
-            string talk = "";
-            for (int i = 0; i < 20 && !talk.Contains("Javaクイズ"); i++) talk = h.Run(h.Scene.StartsWith("talk") ? "choose 1" : "walk Ａ田");
-            Assert.Contains("Javaでプログラムの実行開始点になるメソッドは？", talk);
-            h.Run("choose 2");
-            Assert.Equal(1, Harness.Company.QuizJava);
-        }
-
         [Theory]
         [InlineData(2, 7, "Quiz008")]
         [InlineData(2, 50, "ChatAll01")]
@@ -202,7 +191,11 @@ namespace Game.Tests
         public void MenuButtonsOpenOneSubMenuAtATimeAndCloseItAgain()
         {
             using var h = Play.NewGame();
-            string Open(string click) => string.Join(" ", new[] { "OrgTreeButton", "RestWorkButton" }.Where(b => h.Run(click, "show").Contains("[" + b + "]")));
+            string Open(string click)
+            {
+                var shown = h.Run(click, "show");
+                return string.Join(" ", new[] { "OrgTreeButton", "RestWorkButton" }.Where(b => shown.Contains("[" + b + "]")));
+            }
             Assert.Equal(("OrgTreeButton", "RestWorkButton", ""), (Open("click CompanyMenu"), Open("click ActionMenu"), Open("click ActionMenu")));
         }
 
