@@ -85,7 +85,7 @@ namespace Player.Builders
             deploy.ManagerRadio = Radio("ManagerRadio", roll, group);
             deploy.DirectorRadio = Radio("DirectorRadio", roll, group);
             foreach (var r in new[] { deploy.NoneRadio, deploy.LeaderRadio, deploy.ManagerRadio, deploy.DirectorRadio })
-                r.onValueChanged.AddListener(_ => deploy.OnValueChangeRoll());
+                On(r.onValueChanged, deploy, nameof(CharacterDeploy.OnValueChangeRoll));
             deploy.SuperiorList = Part<Dropdown>("SuperiorList", roll);
             Button("RollOk", roll, deploy, nameof(CharacterDeploy.ExecuteChangeRoll));
             Button("RollClose", roll, deploy, nameof(CharacterDeploy.SubRollClose));

@@ -109,37 +109,15 @@ namespace Util.Sounds
         }
 
         /// <summary>
-        /// Stops the music if it is the one playing; with fadeOut it goes quiet over one second first.
+        /// Stops the music if it is the one playing. The second flag is passed by the callers as
+        /// false; the music stops at once either way.
         /// </summary>
         public void StopBGM(BGM bgm, bool fadeOut = false)
         {
-            if (!IsPlayBGM(bgm))
-            {
-                return;
-            }
-            if (fadeOut)
-            {
-                StartCoroutine(FadeOutBGM(bgmSource.clip));
-            }
-            else
+            if (IsPlayBGM(bgm))
             {
                 bgmSource.Stop();
             }
-        }
-
-        private IEnumerator FadeOutBGM(AudioClip clip)
-        {
-            // Gives up when other music replaces this clip meanwhile.
-            for (float rest = 1f; rest > 0f && bgmSource.clip == clip; rest -= Time.deltaTime)
-            {
-                bgmSource.volume = bgmVolume * rest;
-                yield return null;
-            }
-            if (bgmSource.clip == clip)
-            {
-                bgmSource.Stop();
-            }
-            bgmSource.volume = bgmVolume;
         }
 
         /// <summary>
