@@ -160,7 +160,8 @@ namespace Player
             {
                 switch (c)
                 {
-                    case Text t when t.enabled && t.text != "" && !(t.GetComponentInParent<Button>() is Button pressable && pressable.IsInteractable()):
+                    case Text t when t.enabled && t.text != "" && !(t.GetComponentInParent<Button>() is Button pressable && pressable.IsInteractable())
+                        && t.transform.parent?.GetComponent<InputField>() == null && t.transform.parent?.GetComponent<Dropdown>() == null:
                         Console.WriteLine($"{t.name}: {t.text}");
                         break;
                     case Button b when b.IsInteractable():
