@@ -89,7 +89,7 @@ namespace UnityEngine
         internal static void ApplicationPause(bool pause) { foreach (var mb in Behaviours()) Message(mb, "OnApplicationPause", pause); }
 
         /// <summary>True when no scene load, start or destruction is pending.</summary>
-        public static bool Idle => toLoad.Count == 0 && toStart.Count == 0 && toDestroy.Count == 0;
+        public static bool Idle => toLoad.Count == 0 && toDestroy.Count == 0 && !toStart.Any(m => m.enabled && m.gameObject.activeInHierarchy);
 
         static IEnumerable<MonoBehaviour> Behaviours() =>
             Objects.ToArray().Where(g => g.activeInHierarchy).SelectMany(g => g.components.ToArray()).OfType<MonoBehaviour>()
