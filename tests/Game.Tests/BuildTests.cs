@@ -11,7 +11,7 @@ namespace Game.Tests
         public void SavedCompanyReadsBackWithStaffCalendarAndQueue()
         {
             using var h = new Harness();
-            var company = XNodeSelalizer.ReadFromPlain<Company>(new FileInfo(Path.Combine(System.AppContext.BaseDirectory, "StreamingAssets", "Base.xml")));
+            var company = Harness.BaseCompany();
             for (int i = 0; i < 7; i++) company.MyCalendar.nextDay();
             company.EventQueItems.Add(new EventQueItem { EventName = "ChatAll01", NpcGuid = company.Npcs.Keys.First() });
             var file = new FileInfo(h.Path("Save.bin"));

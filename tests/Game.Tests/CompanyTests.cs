@@ -16,7 +16,7 @@ namespace Game.Tests
         static Harness NewGame()
         {
             var h = new Harness().Start();
-            h.Run("toggle TermOfServiceToggle on", "toggle PrivacyPolicyToggle on", "click AgreeAndStartButton", "click ButtonImage", "click MainExecute");
+            h.Run(Harness.ToGameStart.Append("click MainExecute").ToArray());
             Assert.Equal("World+MainUI", h.Scene);
             return h;
         }

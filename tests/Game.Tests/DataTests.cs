@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using Builds.Event.Script;
 using GameCore.Data;
-using GameCore.Data.Characteristic;
 using GameCore.Define;
 using UnityEngine;
 using UnityEngine.UI;
@@ -13,14 +12,6 @@ namespace Game.Tests
 {
     public class DataTests
     {
-        static Company NewGame()
-        {
-            var c = XNodeSelalizer.ReadFromPlain<Company>(new FileInfo(Path.Combine(Application.streamingAssetsPath, "Base.xml")));
-            Company.Instance = c;
-            c.Charistics = Characteristics.LoadAsset();
-            return c;
-        }
-
         /// <summary>Every event name the code can build: fixed names, numbered families, quizzes and
         /// the orders WeekEndNpcThinking can produce (kind 01-05 by its branches, 06 in training).</summary>
         static IEnumerable<string> EventNames()
@@ -45,7 +36,7 @@ namespace Game.Tests
             var failures = new List<string>();
             foreach (var name in EventNames())
             {
-                var c = NewGame();
+                var c = Harness.BaseCompany();
                 var staff = c.Npcs.Values.ToArray();
                 // a director with a leader and members below, so officer and advice events have a team
                 staff[0].Roll = RollType.Director;
@@ -91,7 +82,7 @@ namespace Game.Tests
         public void NewGameHoldsTheFourFoundersAndNewStaffDrawBalancedTraits()
         {
             using var h = new Harness();
-            var c = NewGame();
+            var c = Harness.BaseCompany();
             Assert.Equal(new[] { "Ａ田", "Ｂ山", "Ｃ川", "Ｄ島" }, c.Npcs.Values.Select(n => n.Name).OrderBy(n => n));
             Assert.All(c.Npcs.Values, n => Assert.Equal(Guid0, n.ParrentID));
             for (int i = 0; i < 200; i++)

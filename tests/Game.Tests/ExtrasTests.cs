@@ -37,7 +37,7 @@ namespace Game.Tests
         static Harness World()
         {
             var h = new Harness();
-            XNodeSelalizer.ReadFromPlain<Company>(BaseXml).WriteTo(new FileInfo(h.Path("Save.bin")));
+            Harness.BaseCompany().WriteTo(new FileInfo(h.Path("Save.bin")));
             h.Start();
             h.Run("click ButtonImage");
             Assert.Equal("World+MainUI", h.Scene);
@@ -241,7 +241,7 @@ namespace Game.Tests
         public void MainUIReturnsWithEverySceneAndItsBottomBarHidesWhileACancellerLives()
         {
             using var h = new Harness();
-            XNodeSelalizer.ReadFromPlain<Company>(BaseXml).WriteTo(new FileInfo(h.Path("Save.bin")));
+            Harness.BaseCompany().WriteTo(new FileInfo(h.Path("Save.bin")));
             h.Start();
             Assert.Equal("Title+MainUI", h.Scene);
             Assert.DoesNotContain("[CompanyMenu]", h.Show());
@@ -354,7 +354,7 @@ namespace Game.Tests
 
             // the streaming-assets text as it comes from a web request on Android
             var fromText = XNodeSelalizer.ReadFrom<Company>(File.ReadAllText(BaseXml.FullName));
-            var fromFile = XNodeSelalizer.ReadFromPlain<Company>(BaseXml);
+            var fromFile = Harness.BaseCompany();
             Assert.Equal(fromFile.Npcs.Values.Select(n => n.Name).OrderBy(n => n), fromText.Npcs.Values.Select(n => n.Name).OrderBy(n => n));
             Assert.Equal(fromFile.MyCalendar.calendarValue(), fromText.MyCalendar.calendarValue());
         }

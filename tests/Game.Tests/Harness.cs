@@ -26,6 +26,17 @@ namespace Game.Tests
             Console.SetOut(output);
         }
 
+        /// <summary>The player's commands from a new title through the terms and the tap into GameStart.</summary>
+        public static readonly string[] ToGameStart = { "toggle TermOfServiceToggle on", "toggle PrivacyPolicyToggle on", "click AgreeAndStartButton", "click ButtonImage" };
+
+        /// <summary>The new game as Base.xml holds it, read afresh with the traits, made the current company.</summary>
+        public static Company BaseCompany()
+        {
+            var c = XNodeSelalizer.ReadFromPlain<Company>(new FileInfo(System.IO.Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "Base.xml")));
+            c.Charistics = GameCore.Data.Characteristic.Characteristics.LoadAsset();
+            return Company.Instance = c;
+        }
+
         public string Path(string file) => System.IO.Path.Combine(DataDir, file);
 
         /// <summary>Starts the player (on Title unless another scene is given).</summary>

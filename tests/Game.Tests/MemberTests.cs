@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using GameCore.Data;
-using GameCore.Data.Characteristic;
 using GameCore.Define;
 using Player;
 using UnityEngine;
@@ -19,7 +18,7 @@ namespace Game.Tests
         static Harness NewGame(Action<Company> before = null, params string[] setUp)
         {
             var h = new Harness().Start();
-            h.Run("toggle TermOfServiceToggle on", "toggle PrivacyPolicyToggle on", "click AgreeAndStartButton", "click ButtonImage");
+            h.Run(Harness.ToGameStart);
             h.Run(setUp.Append("click MainExecute").ToArray());
             Assert.Equal("World+MainUI", h.Scene);
             before?.Invoke(Harness.Company);
@@ -32,8 +31,7 @@ namespace Game.Tests
         static Harness Members(Action<Company> staff)
         {
             var h = new Harness();
-            var c = Company.Instance = XNodeSelalizer.ReadFromPlain<Company>(new FileInfo(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "Base.xml")));
-            c.Charistics = Characteristics.LoadAsset();
+            var c = Harness.BaseCompany();
             c.Npcs.Clear();
             staff(c);
             return h.Start("Member");

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using GameCore.Data;
-using GameCore.Data.Characteristic;
 using Scenes.Title;
 using UnityEngine;
 using Util.Sounds;
@@ -13,13 +12,6 @@ namespace Game.Tests
     /// <summary>Applicants, phone list, options and game end, played from the title and the menus.</summary>
     public class OptionsTests : IDisposable
     {
-        /// <summary>The new game's company (Base.xml with the traits), made the current one.</summary>
-        static Company Base()
-        {
-            var c = XNodeSelalizer.ReadFromPlain<Company>(new FileInfo(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "Base.xml")));
-            c.Charistics = Characteristics.LoadAsset();
-            return Company.Instance = c;
-        }
 
         static NpcData Hire(Company c, string name)
         {
@@ -56,7 +48,7 @@ namespace Game.Tests
         {
             var h = new Harness();
             h.Start();
-            h.Run("toggle TermOfServiceToggle on", "toggle PrivacyPolicyToggle on", "click AgreeAndStartButton", "click ButtonImage", "click MainExecute");
+            h.Run(Harness.ToGameStart.Append("click MainExecute").ToArray());
             Assert.Equal("World+MainUI", h.Scene);
             return h;
         }
@@ -83,7 +75,7 @@ namespace Game.Tests
         public void ApplicantListedThenInterviewedAndHired()
         {
             NpcData applicant = null;
-            using var h = Continue(Base(), c => applicant = Applicant(c, "面接太郎"));
+            using var h = Continue(Harness.BaseCompany(), c => applicant = Applicant(c, "面接太郎"));
             h.Run("click ActionMenu", "click ApplicantButton");
             var list = h.Show();
             Assert.Contains("NameText: 面接太郎", list);
@@ -104,7 +96,7 @@ namespace Game.Tests
         public void PhoneListShowsStaffOnThePhoneAndCallsOne()
         {
             // Staff wander about the office; under this seed nobody bumps into the president meanwhile.
-            using var h = Continue(Base(), c => { for (int i = 0; i < 16; i++) Hire(c, $"社員{i:00}"); UnityEngine.Random.InitState(3); });
+            using var h = Continue(Harness.BaseCompany(), c => { for (int i = 0; i < 16; i++) Hire(c, $"社員{i:00}"); UnityEngine.Random.InitState(3); });
             Assert.NotEmpty(Harness.Company.NpcTels);
             var first = Harness.Company.NpcTels[0];
             h.Run("click ActionMenu", "click TelListButton");
@@ -195,7 +187,7 @@ namespace Game.Tests
         [Fact]
         public void ClearScreenShowsScoresAwardsAndNextGameCarriesTickets()
         {
-            using var h = Continue(Base(), c =>
+            using var h = Continue(Harness.BaseCompany(), c =>
             {
                 c.GameEndStatus = 1;
                 c.Charisma.Exp += 256;
@@ -229,7 +221,7 @@ namespace Game.Tests
         [Fact]
         public void ShareCapturesTheEndScreenAndPostsIt()
         {
-            using var h = Continue(Base(), c => c.GameEndStatus = 3);
+            using var h = Continue(Harness.BaseCompany(), c => c.GameEndStatus = 3);
             Assert.Contains("ConditionText: 社員数ゼロ", h.Show());
             var post = h.Run("click ShareButton");
             var png = h.Path("shere.png");
@@ -246,7 +238,7 @@ namespace Game.Tests
         public void ApplicantListSkipsLowFavorAndShowsRequirementsInIsbnMode()
         {
             NpcData shown = null;
-            using var h = Continue(Base(), c =>
+            using var h = Continue(Harness.BaseCompany(), c =>
             {
                 c.IsbnMode = true;
                 shown = Applicant(c, "高好意");
@@ -265,7 +257,7 @@ namespace Game.Tests
         public void ApplicantIntroducedByAMemberTalksThroughApplicant01()
         {
             NpcData introducer = null;
-            using var h = Continue(Base(), c =>
+            using var h = Continue(Harness.BaseCompany(), c =>
             {
                 var a = Applicant(c, "紹介者");
                 introducer = c.Npcs.Values.First();
@@ -304,7 +296,7 @@ namespace Game.Tests
         [Fact]
         public void OverScreenShowsItsReasonAndPlaysItsSounds()
         {
-            using var h = Continue(Base(), c => c.GameEndStatus = 4);
+            using var h = Continue(Harness.BaseCompany(), c => c.GameEndStatus = 4);
             var screen = h.Show();
             Assert.Contains("ConditionText: 目標未達１０年経過", screen);
             Assert.DoesNotContain("ClearYMText", screen);
@@ -317,7 +309,7 @@ namespace Game.Tests
         [Fact]
         public void NextGameCarriesNoFreeTicketsUnlessBothQuizzesAreDone()
         {
-            using var h = Continue(Base(), c => { c.GameEndStatus = 4; c.MyCalendar.Tickets = 5; c.QuizJava = 50; c.QuizInfra = 49; });
+            using var h = Continue(Harness.BaseCompany(), c => { c.GameEndStatus = 4; c.MyCalendar.Tickets = 5; c.QuizJava = 50; c.QuizInfra = 49; });
             h.Run("click NextGame");
             Assert.Equal("Title+MainUI", h.Scene);
             Assert.Equal(0, Harness.Company.MyCalendar.Tickets);
@@ -326,11 +318,11 @@ namespace Game.Tests
         [Fact]
         public void LeaderboardButtonAndScoresOnlyWhenLeaderboardable()
         {
-            using (var off = Continue(Base(), c => c.GameEndStatus = 1))
+            using (var off = Continue(Harness.BaseCompany(), c => c.GameEndStatus = 1))
                 Assert.DoesNotContain("[LeaderBoardButton]", off.Show());
 
             using var h = new Harness();
-            Base().GameEndStatus = 1;
+            Harness.BaseCompany().GameEndStatus = 1;
             Harness.Company.LeaderBoardable = true;
             Util.SocialUtil.Authentication();
             h.Start("GameEnd");

@@ -19,7 +19,7 @@ namespace Game.Tests
             Assert.Contains("unknown command: dance", h.Run("dance"));
             Assert.Contains("no button named Nowhere", h.Run("click Nowhere"));
 
-            h.Run("toggle TermOfServiceToggle on", "toggle PrivacyPolicyToggle on", "click AgreeAndStartButton", "click ButtonImage");
+            h.Run(Harness.ToGameStart);
             var npc = Harness.Company.Npcs.Values.First();
             foreach (var scene in Engine.SceneNames.ToArray())
             {

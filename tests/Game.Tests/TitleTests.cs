@@ -28,7 +28,6 @@ namespace Game.Tests
 
         public void Dispose() => Talk.TalkedIndex.Clear();
 
-        static Company Base() => XNodeSelalizer.ReadFromPlain<Company>(new FileInfo(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "Base.xml")));
 
         static bool Played(SE se) => SoundManager.Instance.GetComponents<AudioSource>().Any(s => s.clip?.name == se.ToString());
 
@@ -38,7 +37,7 @@ namespace Game.Tests
         static Harness SetUp()
         {
             var h = new Harness().Start();
-            h.Run("toggle TermOfServiceToggle on", "toggle PrivacyPolicyToggle on", "click AgreeAndStartButton", "click ButtonImage");
+            h.Run(Harness.ToGameStart);
             Assert.Equal("GameStart+MainUI", h.Scene);
             return h;
         }
@@ -47,7 +46,7 @@ namespace Game.Tests
         static Harness Continue(Action<Company> change)
         {
             var h = new Harness();
-            var c = Base();
+            var c = Harness.BaseCompany();
             change(c);
             c.WriteTo(new FileInfo(h.Path("Save.bin")));
             h.Start();
@@ -128,7 +127,7 @@ namespace Game.Tests
         {
             using (var h = new Harness())
             {
-                var c = Base();
+                var c = Harness.BaseCompany();
                 c.CompanyName = "旧社";
                 c.WriteToPlain(new FileInfo(h.Path("Save.xml")));
                 h.Start();
@@ -138,7 +137,7 @@ namespace Game.Tests
             }
             using (var h = Continue(c => c.CompanyName = "新社"))
             {
-                Base().WriteToPlain(new FileInfo(h.Path("Save.xml")));
+                Harness.BaseCompany().WriteToPlain(new FileInfo(h.Path("Save.xml")));
                 h.Start();
                 Assert.Equal("新社", Harness.Company.CompanyName);
             }
@@ -200,7 +199,7 @@ namespace Game.Tests
         public void SetUpShowsOriginalNamesAsTheirLetterNames()
         {
             using var h = new Harness();
-            var c = Company.Instance = Base();
+            var c = Company.Instance = Harness.BaseCompany();
             foreach (var (n, name) in c.Npcs.Values.Zip(new[] { "Ｍ本", "Ｔ橋", "Ｆ原", "Ｙ村" })) n.Name = name;
             h.Start("GameStart");
             Assert.Contains("OrgNames: Ａ田\n<TargetNpc: off>\nOrgNames: Ｂ山\n<TargetNpc: off>\nOrgNames: Ｃ川\n<TargetNpc: off>\nOrgNames: Ｄ島", h.Show().Replace("\r", ""));

@@ -19,9 +19,7 @@ namespace Game.Tests
         public static Company Base()
         {
             NPCFactory.EasyIndex = 0;
-            var c = XNodeSelalizer.ReadFromPlain<Company>(new FileInfo(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "Base.xml")));
-            c.Charistics = GameCore.Data.Characteristic.Characteristics.LoadAsset();
-            return Company.Instance = c;
+            return Harness.BaseCompany();
         }
 
         /// <summary>A new game from the title (terms, tap, set-up) to the World, the company changed first.</summary>
@@ -29,7 +27,7 @@ namespace Game.Tests
         {
             (CompanyInit.Tickets, CompanyInit.ChargedTickets, CompanyInit.ClerkFavorExp, NPCFactory.EasyIndex) = (0, 0, 0, 0);
             var h = new Harness().Start();
-            h.Run("toggle TermOfServiceToggle on", "toggle PrivacyPolicyToggle on", "click AgreeAndStartButton", "click ButtonImage");
+            h.Run(Harness.ToGameStart);
             change?.Invoke(Harness.Company);
             h.Run("click MainExecute");
             Assert.Equal("World+MainUI", h.Scene);
