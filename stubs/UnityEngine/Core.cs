@@ -30,22 +30,17 @@ namespace UnityEngine
             if (!Quiet) Console.Error.WriteLine($"[{kind}] {message}");
         }
         public static void Log(object message) => Write("log", message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Write("warning", message);
         public static void LogError(object message) { Engine.Errors.Add(message?.ToString()); Write("error", message); }
         public static void LogException(Exception e) { Engine.Errors.Add(e.ToString()); Write("exception", e); }
     }
-
-    public enum RuntimePlatform { Android, IPhonePlayer, WindowsEditor, LinuxPlayer }
 
     public static class Application
     {
         public static bool isEditor => false;
         public static string version => "1.0";
         public static int targetFrameRate { get; set; }
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        public static string dataPath => AppContext.BaseDirectory;
         public static string persistentDataPath
         {
             get
@@ -56,7 +51,6 @@ namespace UnityEngine
             }
         }
         public static void OpenURL(string url) => Console.WriteLine($"OpenURL: {url}");
-        public static void Quit() => Console.WriteLine("Application.Quit");
     }
 
     /// <summary>Kept as "key\tvalue" lines in GAME_DATA_DIR/PlayerPrefs.</summary>
@@ -87,7 +81,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value) => Values[key] = value.ToString();
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var v) ? v : defaultValue;
         public static void SetString(string key, string value) => Values[key] = value;
-        public static void DeleteKey(string key) => Values.Remove(key);
         public static void Save() => File.WriteAllLines(FilePath, Values.Select(p => p.Key + "\t" + p.Value));
     }
 

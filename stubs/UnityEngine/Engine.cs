@@ -240,12 +240,6 @@ namespace UnityEngine
             foreach (var co in Routines.Where(c => c.owner == owner && (routine == null || c.root == routine))) co.stopped = true;
         }
 
-        internal static IEnumerator Delayed(MonoBehaviour mb, string method, float time)
-        {
-            yield return new WaitForSeconds(time);
-            Call(mb, FindMethod(mb.GetType(), method, 0), null);
-        }
-
         static void RunCoroutines()
         {
             foreach (var co in Routines.ToArray())
@@ -336,7 +330,6 @@ namespace UnityEngine
             foreach (var g in Objects.Skip(first).Where(g => g.activeInHierarchy).ToArray())
                 foreach (var mb in g.components.OfType<MonoBehaviour>().ToArray()) Awaken(mb);
             if (mode == LoadSceneMode.Additive && previous != null && Scenes.Contains(previous)) CurrentScene = previous;
-            SceneManager.RaiseLoaded(scene, mode);
         }
 
         // ---------------- Instantiate ----------------

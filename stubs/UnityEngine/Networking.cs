@@ -17,7 +17,6 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; } = new DownloadHandler();
         public string error { get; private set; }
         public bool isNetworkError => error != null;
-        public bool isHttpError => false;
         UnityWebRequest(string url) { this.url = url; }
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri);
         public AsyncOperation SendWebRequest()

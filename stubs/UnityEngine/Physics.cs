@@ -12,12 +12,7 @@ namespace UnityEngine
         public float radius { get; set; } = 1f;
     }
     public class BoxCollider : Collider { }
-    public class SphereCollider : Collider { }
     public class CapsuleCollider : Collider { }
-    public class Rigidbody : Component
-    {
-        public bool isKinematic { get; set; }
-    }
     public class Collision
     {
         public Collider collider { get; internal set; }

@@ -17,7 +17,6 @@ namespace UnityEngine
         public RenderTexture targetTexture { get; set; }
         public Color backgroundColor { get; set; } = Color.black;
         public bool orthographic { get; set; } = true;
-        public float orthographicSize { get; set; } = 5;
         public void Render() { }
         public Ray ScreenPointToRay(Vector3 p)
         {
@@ -33,13 +32,6 @@ namespace UnityEngine
 
     public class Canvas : Behaviour
     {
-        public int sortingOrder { get; set; }
-    }
-    public class CanvasGroup : Behaviour
-    {
-        public float alpha { get; set; } = 1;
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 
     public class Sprite : Object { }
@@ -60,9 +52,6 @@ namespace UnityEngine
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         public void SetInteger(string name, int value) => parameters[name] = value;
         public int GetInteger(string name) => parameters.TryGetValue(name, out var v) ? (int)v : 0;
-        public void SetBool(string name, bool value) => parameters[name] = value;
-        public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && (bool)v;
-        public void SetTrigger(string name) => parameters[name] = true;
     }
 
     public enum TextureFormat { RGB24, RGBA32, ARGB32 }

@@ -21,12 +21,8 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Engine.QueueLoad(sceneName, mode);
         public static int sceneCount => Engine.Scenes.Count;
         public static Scene GetSceneAt(int index) => Engine.Scenes[index];
-        public static Scene GetActiveScene() => Engine.Scenes.FirstOrDefault();
-        public static Scene GetSceneByName(string name) => Engine.Scenes.FirstOrDefault(s => s.name == name);
-        internal static void RaiseLoaded(Scene s, LoadSceneMode mode) => sceneLoaded?.Invoke(s, mode);
     }
 }

@@ -117,7 +117,6 @@ namespace UnityEngine.UI
         public Sprite sprite { get; set; }
         public float fillAmount { get; set; } = 1f;
     }
-    public class RawImage : MaskableGraphic { }
 
     public class Selectable : MonoBehaviour
     {
@@ -272,20 +271,8 @@ namespace UnityEngine.UI
         public void Type(string value) { text = value; onEndEdit.Invoke(m_Text); }
     }
 
-    public class ScrollRect : MonoBehaviour
-    {
-        public RectTransform content;
-        public float verticalNormalizedPosition { get; set; } = 1;
-    }
     public static class LayoutRebuilder
     {
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
         public static void MarkLayoutForRebuild(RectTransform rect) { }
     }
-    public class LayoutGroup : MonoBehaviour { }
-    public class VerticalLayoutGroup : LayoutGroup { }
-    public class HorizontalLayoutGroup : LayoutGroup { }
-    public class GridLayoutGroup : LayoutGroup { }
-    public class ContentSizeFitter : MonoBehaviour { }
-    public class LayoutElement : MonoBehaviour { }
 }
