@@ -14,15 +14,25 @@ using static Player.SceneKit;
 namespace Player.Builders
 {
     /// <summary>The title flowchart's part: the tap stops the title music, starts the world music and
-    /// loads the scene CompanyInit chose.</summary>
+    /// loads the scene CompanyInit chose; a refused sign-in opens the disconnect notice once.</summary>
     public class TitleFlow : MonoBehaviour
     {
+        static readonly FieldInfo SignIn = typeof(CompanyInit).GetField("isPlayGamesConnect", BindingFlags.Instance | BindingFlags.NonPublic);
         public CompanyInit Init;
         public Flowchart Chart;
         public Button TapButton;
+        bool answered;
 
         /// <summary>The open terms image covers the tap behind it, as the modal does on a screen.</summary>
-        void Update() => TapButton.interactable = !Init.TermOfServiceImage.activeSelf;
+        void Update()
+        {
+            TapButton.interactable = !Init.TermOfServiceImage.activeSelf;
+            if (!answered && SignIn.GetValue(Init) is bool signedIn)
+            {
+                answered = true;
+                Init.PlayGamesDisconnect.SetActive(!signedIn);
+            }
+        }
 
         public void Tap()
         {
@@ -94,6 +104,7 @@ namespace Player.Builders
             init.NoAuthMessageText.transform.SetParent(init.PlayGamesDisconnect.transform, false);
             init.NoAuthMessageText.text = (string)typeof(CompanyInit).GetField("NoAuthMessage", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             Button("DisconnectOk", init.PlayGamesDisconnect.transform, init, nameof(CompanyInit.DisconnectOkClick));
+            init.PlayGamesDisconnect.SetActive(false);
             init.LeaderBoardButton.OnClick(init, nameof(CompanyInit.LeaderBoardReference));
             Button("TwitterButton", root, init, nameof(CompanyInit.TwitterPost));
             init.TwitterBarrier.raycastTarget = false;

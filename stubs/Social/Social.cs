@@ -1,5 +1,6 @@
 // Stands in for Unity's Social API (UnityEngine.Social, UnityEngine.SocialPlatforms.ILocalUser): sign-in succeeds
-// locally; leaderboard scores and achievement progress are kept in memory, and the leaderboard and achievement
+// locally unless a test sets RefuseSignIn; leaderboard scores and achievement progress are kept in memory, and the
+// leaderboard and achievement
 // screens print them.
 using System;
 using System.Collections.Generic;
@@ -22,6 +23,9 @@ namespace UnityEngine
         // best score per leaderboard id, best progress per achievement id
         static readonly SortedDictionary<string, long> scores = new SortedDictionary<string, long>();
         static readonly SortedDictionary<string, double> progress = new SortedDictionary<string, double>();
+
+        /// <summary>Set by a test only: the next sign-ins answer false.</summary>
+        public static bool RefuseSignIn;
 
         public static ILocalUser localUser => user;
 
@@ -85,8 +89,8 @@ namespace UnityEngine
 
             public void Authenticate(Action<bool> callback)
             {
-                authenticated = true;
-                callback?.Invoke(true);
+                authenticated = !RefuseSignIn;
+                callback?.Invoke(authenticated);
             }
         }
     }

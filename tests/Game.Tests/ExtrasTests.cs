@@ -177,19 +177,6 @@ namespace Game.Tests
             h.NoExceptions();
         }
 
-        [Fact]
-        public void SocialUtilSignsInAndKeepsTheBestScoreAndProgress()
-        {
-            var answers = new System.Collections.Generic.List<bool>();
-            SocialUtil.Authentication(answers.Add);
-            SocialUtil.SendScore("extras_board", 120, answers.Add);
-            SocialUtil.SendScore("extras_board", 80, answers.Add);
-            SocialUtil.SendAchievement("extras_award", 1, answers.Add);
-            Assert.Equal(new[] { true, true, true, true }, answers);
-            Assert.Contains("extras_board: 120", Printed(SocialUtil.ShowLeaderboad));
-            Assert.Contains("extras_award: 1", Printed(SocialUtil.ShowAchievement));
-        }
-
         // ---------------- game core helpers ----------------
 
         [Fact]

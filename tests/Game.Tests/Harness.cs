@@ -65,6 +65,8 @@ namespace Game.Tests
         {
             Engine.Reset();
             GamePlayer.Talk = null;
+            Social.RefuseSignIn = false;
+            ((System.Collections.IDictionary)typeof(Social).GetField("scores", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
             Console.SetOut(console);
             try { Directory.Delete(DataDir, true); } catch (IOException) { }
         }

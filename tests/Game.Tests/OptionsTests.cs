@@ -201,7 +201,7 @@ namespace Game.Tests
             });
             Assert.Equal("GameEnd+MainUI", h.Scene);
             // year 1: 310000; the president's level up: 10000; staff growth 10 + 202; the awards' own figures not added
-            Assert.Contains("AllPointText: 320212 Point\nClearYMText: 0年\nMemberNumText: 4人\nMoneyText: 200万円\n"
+            Assert.Contains("AllPointText: 320212 Point\nClearYMText: 0年\nMemberNumText: 4人\nMoneyText: 200万円\n[LeaderBoardButton]\n"
                 + "PointText: 310000 Point\nPointText: 10000 Point\nPointText: 212 Point\nPointText: 202 Point\nPointText: 202 Point\n"
                 + "NpcNameText: MVP社長賞 Ｄ島\nNpcNameText: 優秀社員賞 Ｄ島", h.Show());
 
@@ -316,19 +316,24 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LeaderboardButtonAndScoresOnlyWhenLeaderboardable()
+        public void AClearAfterTheTitlesSignInSendsBothScoresToTheLeaderboard()
         {
-            using (var off = Continue(Harness.BaseCompany(), c => c.GameEndStatus = 1))
-                Assert.DoesNotContain("[LeaderBoardButton]", off.Show());
-
             using var h = new Harness();
-            Harness.BaseCompany().GameEndStatus = 1;
-            Harness.Company.LeaderBoardable = true;
-            Util.SocialUtil.Authentication();
-            h.Start("GameEnd");
+            var c = Play.Base();
+            for (int i = c.Npcs.Count; i < 100; i++) Play.Staff(c, "s" + i, roll: i < 6 ? GameCore.Define.RollType.Director : GameCore.Define.RollType.Member);
+            Play.Date(c, 1, 12, 4, 1);
+            c.Money = 100000;
+            c.save();
+            var title = h.Start().Show();
+            Assert.DoesNotContain("NoAuthMessageText", title);
+            Assert.Contains("[LeaderBoardButton]", title);
+
+            h.Run("click ButtonImage", "click ActionMenu", "click RestWorkButton", "choose 1");
+            Assert.Equal("GameEnd+MainUI", h.Scene);
+            var all = h.Show().Split('\n').First(l => l.StartsWith("AllPointText: ")).Substring(14).Replace(" Point", "").Trim();
             var board = h.Run("click LeaderBoardButton");
-            Assert.Contains("YOUR_VICTORY_POINT_LEADERBOARD_ID: ", board);
-            Assert.Contains("YOUR_MEMBER_COUNT_LEADERBOARD_ID: 4", board);
+            Assert.Contains("YOUR_VICTORY_POINT_LEADERBOARD_ID: " + all, board);
+            Assert.Contains("YOUR_MEMBER_COUNT_LEADERBOARD_ID: 100", board);
         }
     }
 }

@@ -254,7 +254,9 @@ namespace Game.Tests
         [Fact]
         public void TitleExtrasShareLinksHiddenLeaderboardAndTheNoticeOk()
         {
-            using var h = new Harness().Start();
+            using var h = new Harness();
+            Social.RefuseSignIn = true;
+            h.Start();
             Assert.Contains("OpenURL: http://www.game-publisher.example/products/games/TermsOfService.html", h.Run("click TermOfServiceLink"));
             Assert.Contains("OpenURL: https://www.game-publisher.example/personal-information/", h.Run("click PrivacyPolicyLink"));
             Assert.Contains("no button named LeaderBoardButton", h.Run("click LeaderBoardButton"));

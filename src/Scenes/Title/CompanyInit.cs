@@ -92,9 +92,9 @@ namespace Scenes.Title
             }
             SoundManager.Instance.PlayBGM(BGM.BGM_02);
 
-            // Only the value at the time of the assignment below is used; auth results arriving
-            // later do not change LeaderBoardable.
-            isPlayGamesConnect = false;
+            // Sign-in starts here. Only an answer that arrives before the assignment to
+            // LeaderBoardable below counts; a later answer does not change it.
+            SocialUtil.Authentication(ReceivePlayGamesAuth);
 
             // データ読込
             var fileInfo = new FileInfo(Path.Combine(Application.persistentDataPath, "Save.bin"));
