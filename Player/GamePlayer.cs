@@ -152,7 +152,7 @@ namespace Player
             return target.transform.position;
         }
 
-        /// <summary>What a player would read: active texts, pressable buttons, toggles, fields and the menu.</summary>
+        /// <summary>What a player would read: active texts (with their colour), images, pressable buttons, toggles, fields and the menu.</summary>
         public void Show()
         {
             Console.WriteLine($"== {string.Join(" + ", SceneNames)} ==");
@@ -162,7 +162,10 @@ namespace Player
                 {
                     case Text t when t.enabled && t.text != "" && !(t.GetComponentInParent<Button>() is Button pressable && pressable.IsInteractable())
                         && t.transform.parent?.GetComponent<InputField>() == null && t.transform.parent?.GetComponent<Dropdown>() == null:
-                        Console.WriteLine($"{t.name}: {t.text}");
+                        Console.WriteLine($"{t.name}: {t.text}{Tint(t.color)}");
+                        break;
+                    case Image i when i.enabled && i.color.a > 0 && i.GetComponentInParent<Button>() == null && i.GetComponentInChildren<Text>() == null:
+                        Console.WriteLine($"({i.name})");
                         break;
                     case Button b when b.IsInteractable():
                         var label = string.Join(" / ", b.GetComponentsInChildren<Text>().Select(x => x.text).Where(x => x != ""));
@@ -187,5 +190,9 @@ namespace Player
             }
             Talk?.ShowMenu();
         }
+
+        /// <summary>A text's colour when it is not the default white: green and red by name, others as #RRGGBB.</summary>
+        static string Tint(Color c) => c == Color.white ? "" : c == Color.green ? " (green)" : c == Color.red ? " (red)"
+            : $" (#{(int)Math.Round(c.r * 255):X2}{(int)Math.Round(c.g * 255):X2}{(int)Math.Round(c.b * 255):X2})";
     }
 }

@@ -33,6 +33,7 @@ namespace Player.Builders
         static void Build()
         {
             var header = Make<HeaderController>("Header");
+            header.Header.color = new Color(0.2f, 0.4f, 0.6f); // the header bar's own colour, past days fade into it
             var bottom = Obj("BottomBar");
             bottom.AddComponent<Canvas>();
             bottom.AddComponent<UIStoper>().UIType = UIType.Bottom;

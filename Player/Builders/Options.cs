@@ -140,6 +140,7 @@ namespace Player.Builders
             Button("NextGame", root, end, nameof(Scenes.Options.GameEnd.NextGame));
             Button("ShareButton", root, end, nameof(Scenes.Options.GameEnd.TwitterPost));
             end.TwitterBarrier.raycastTarget = false;
+            end.TwitterBarrier.color = Color.clear; // a see-through cover that only blocks taps
             end.gameObject.AddComponent<UICanceller>();
         }
     }

@@ -108,6 +108,7 @@ namespace Player.Builders
             init.LeaderBoardButton.OnClick(init, nameof(CompanyInit.LeaderBoardReference));
             Button("TwitterButton", root, init, nameof(CompanyInit.TwitterPost));
             init.TwitterBarrier.raycastTarget = false;
+            init.TwitterBarrier.color = Color.clear; // a see-through cover that only blocks taps
         }
     }
 }

@@ -166,6 +166,8 @@ namespace UnityEngine.UI
             set
             {
                 if (m_IsOn == value) return;
+                // the last toggle on in a group stays on unless the group allows switching off
+                if (!value && m_Group != null && !m_Group.allowSwitchOff && !m_Group.toggles.Any(t => t != this && t.isOn)) return;
                 m_IsOn = value;
                 if (value && m_Group != null)
                     foreach (var other in m_Group.toggles.Where(t => t != this && t.isOn).ToArray()) other.isOn = false;

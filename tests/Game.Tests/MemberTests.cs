@@ -67,13 +67,11 @@ namespace Game.Tests
             var staff = Harness.Company.Npcs.Values.ToArray();
             var first = h.Show();
             Assert.Contains("NumberText: 4件", first);
-            Assert.Contains($"[ViewButton] {staff[0].Name}\nCharismaLabel: 状態\nCharismaText: 啓蒙\nLeadershipLabel: {staff[0].Leadership.Lv}-\nLeadershipText: {staff[0].Leadership.NextLvReq}", first);
+            Assert.Contains($"[ViewButton] {staff[0].Name}\nCharismaLabel: 状態\nCharismaText: 啓蒙 (#184D3B)\nLeadershipLabel: {staff[0].Leadership.Lv}-\nLeadershipText: {staff[0].Leadership.NextLvReq}", first);
             Assert.Contains($"[ViewButton] {staff[1].Name}\nCharismaLabel: 単価\nCharismaText: 40\n", first);
-            Assert.Contains($"[ViewButton] {staff[2].Name}\nCharismaLabel: 状態\nCharismaText: 待機\n", first);
+            Assert.Contains($"[ViewButton] {staff[2].Name}\nCharismaLabel: 状態\nCharismaText: 待機 (#803700)\n", first);
             Assert.DoesNotContain(staff[3].Name, first);
             Assert.Equal("() () (1) 2 ()", Pages());
-            Assert.Equal(new[] { new Color(24f / 256f, 77f / 256f, 59f / 256f), Color.white, new Color(128f / 256f, 55f / 256f, 0f) },
-                GamePlayer.Visible<Text>().Where(t => t.name == "CharismaText").Select(t => t.color));
 
             var second = h.Run("click PageNumber4", "show");
             Assert.Contains($"[ViewButton] {staff[3].Name}", second);
@@ -84,10 +82,10 @@ namespace Game.Tests
             Assert.Contains("表示：ポジション", position);
             Assert.Contains($"SalesLabel: {staff[3].Favor.Lv}-\nSalesText: {staff[3].Favor.NextLvReq}", position);
             Assert.Contains("表示：ペイメント", h.Run("click ModeButton", "show"));
-            Assert.Contains("SalesLabel: 所持金\nSalesText: -3", h.Show());
-            Assert.Equal(Color.red, GamePlayer.Find<Text>("SalesText").color);
-            Assert.Contains($"[ViewButton] {staff[0].Name}", h.Run("click Forwards", "show"));
-            Assert.Equal(Color.white, GamePlayer.Find<Text>("SalesText").color); // the reused row is red no more
+            Assert.Contains("SalesLabel: 所持金\nSalesText: -3 (red)", h.Show());
+            var back = h.Run("click Forwards", "show");
+            Assert.Contains($"[ViewButton] {staff[0].Name}", back);
+            Assert.DoesNotContain("(red)", back); // the reused row is red no more
             Assert.Contains("表示：パラメータ", h.Run("click ModeButton", "show"));
             h.NoExceptions();
         }
@@ -208,6 +206,7 @@ namespace Game.Tests
             using var h = Members(c => { Hire("リーダー7", RollType.Leader, 7); Hire("メンバー9", favorLv: 9); });
             var leader = h.Run("click ModeButton", "click ViewButton", "show");
             Assert.Contains("<LeaderRadio: on>\n<ManagerRadio: off, off limits>\n<DirectorRadio: off, off limits>", leader);
+            Assert.Contains("<LeaderRadio: on>", h.Run("toggle LeaderRadio off", "show")); // the only radio on stays on
             var member = h.Run("click RollClose", "click ViewButton#2", "show");
             Assert.Contains("<LeaderRadio: off>\n<ManagerRadio: off>\n<DirectorRadio: off, off limits>", member);
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Xml.Linq;
 using GameCore.Data;
 using GameCore.Define;
-using Scenes.MainUI;
 using Scenes.Title;
 using UnityEngine;
 using UnityEngine.AI;
@@ -85,24 +84,19 @@ namespace Game.Tests
         {
             using var h = Play.NewGame(c => c.MyCalendar.Tickets = 1);
             Assert.Contains("DaysAccumulatedText: 1年目1月第1週", h.Show());
-            h.Run("walk Ａ田", "choose 3");
-            var header = Object.FindObjectOfType<HeaderController>();
-            header.Header.color = Color.blue;
-            h.Run("wait 0.1");
-            Assert.Equal((Color.blue, Color.white, Color.green), (header.mon.color, header.tue.color, header.wed.color));
+            Assert.Contains("mon: 月 (#336699)\ntue: 火\nwed: 水 (green)", h.Run("walk Ａ田", "choose 3", "show")); // day 2: past days in the bar's colour
             Play.Npc("Ｂ山").Trouble = "金欠社員";
             Play.Npc("Ｃ川").Trouble = "Advice01";
             Harness.Company.Money = -12;
             var screen = h.Run("wait 0.1", "show");
-            Assert.Contains("CautionText: 悩み1人", screen);
+            Assert.Contains("(CautionImage)\nCautionText: 悩み1人", screen);
             Assert.Contains("MoneyText: ￥-12万", screen);
             Harness.Company.IsPayLate = true;
             Assert.Contains("CautionText: 給与遅配", h.Run("wait 0.1", "show"));
             h.Run("click ActionMenu", "click RestWorkButton", "choose 1", "click ActionMenu", "click RestWorkButton", "choose 1");
             screen = h.Show();
-            Assert.Contains("mon: 土", screen);
+            Assert.Contains("mon: 土\n", screen); // today in white
             Assert.DoesNotContain("tue:", screen);
-            Assert.Equal(Color.white, Object.FindObjectOfType<HeaderController>().mon.color);
             Harness.Company.MyCalendar.RestWork = 2;
             Assert.Contains("tue: 日", h.Run("wait 0.1", "show"));
             h.NoExceptions();
@@ -177,8 +171,9 @@ namespace Game.Tests
             h.Run("choose 2");
             var cal = Harness.Company.MyCalendar;
             Assert.Equal((2, 0, 1), (cal.RestWork, cal.Tickets, cal.ChargedTickets));
-            var factory = Object.FindObjectOfType<NPCFactory>();
-            Assert.Equal((true, false), (factory.RestWorkMark.enabled, factory.MaintenanceMark.enabled));
+            var marks = h.Show();
+            Assert.Contains("(RestWorkMark)", marks);
+            Assert.DoesNotContain("(MaintenanceMark)", marks);
             Assert.Contains("今週の休日出勤はもう承っています。", h.Run("click ActionMenu", "click RestWorkButton"));
             h.Run("choose 2");
             Assert.Equal(1, XNodeSelalizer.ReadFrom<Company>(new FileInfo(h.Path("Save.bin"))).MyCalendar.ChargedTickets);
