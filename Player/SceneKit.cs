@@ -90,7 +90,6 @@ namespace Player
         /// <summary>Wires a UI event to a method of a target, with fixed arguments, as a scene does.</summary>
         public static void On(UnityEngine.Events.UnityEventBase e, Object target, string method, params object[] args) => e.AddPersistentListener(target, method, args);
         public static void OnClick(this Button b, Object target, string method, params object[] args) => On(b.onClick, target, method, args);
-        public static void OnClick(this Button b, Action action) => b.onClick.AddListener(() => action());
 
         /// <summary>A button child named <paramref name="name"/> that calls the target's method.</summary>
         public static Button Button(string name, Transform parent, Object target, string method, params object[] args)

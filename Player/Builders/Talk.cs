@@ -28,7 +28,6 @@ namespace Player
                 if (!Parser.Iteration())
                 {
                     finished = true;
-                    SceneManager.LoadScene("World");
                     return;
                 }
                 string aug = Parser.GetAug();

@@ -95,11 +95,6 @@ namespace UnityEngine.Purchasing
 
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
-            if (builder.Products.Count == 0)
-            {
-                listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
-                return;
-            }
             var store = new Store(listener, new ProductCollection(builder.Products.ToArray()));
             listener.OnInitialized(store, store);
         }
@@ -123,13 +118,8 @@ namespace UnityEngine.Purchasing
                     listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
                     return;
                 }
-                product.hasReceipt = true;
-                // A consumable's receipt is used up once the game completes the purchase.
-                if (listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Complete
-                    && product.definition.type == ProductType.Consumable)
-                {
-                    product.hasReceipt = false;
-                }
+                // The receipt is used up once the game completes the purchase.
+                product.hasReceipt = listener.ProcessPurchase(new PurchaseEventArgs(product)) != PurchaseProcessingResult.Complete;
             }
         }
     }

@@ -23,13 +23,9 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool playOnAwake { get; set; }
-        public bool mute { get; set; }
         public void Play() { startedAt = Time.time; delay = 0; }
         public void PlayDelayed(float seconds) { startedAt = Time.time; delay = seconds; }
-        public void PlayOneShot(AudioClip c, float volumeScale = 1f) { clip = c; Play(); }
         public void Stop() => startedAt = -1;
-        public void Pause() => Stop();
         public bool isPlaying => clip != null && startedAt >= 0 && (loop || Time.time <= startedAt + delay + clip.length + Engine.FrameTime);
     }
 }

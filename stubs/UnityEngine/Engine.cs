@@ -43,7 +43,6 @@ namespace UnityEngine
         public static int Frame { get; private set; }
 
         public static void RegisterScene(string name, Action build) => builders[name] = build;
-        public static bool HasScene(string name) => builders.ContainsKey(name);
         public static IEnumerable<string> SceneNames => builders.Keys;
 
         /// <summary>Destroys every object and forgets the scenes, for a fresh run in the same process.</summary>

@@ -16,7 +16,6 @@ namespace UnityEngine.Networking
         public string url { get; }
         public DownloadHandler downloadHandler { get; } = new DownloadHandler();
         public string error { get; private set; }
-        public bool isNetworkError => error != null;
         UnityWebRequest(string url) { this.url = url; }
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri);
         public AsyncOperation SendWebRequest()

@@ -68,15 +68,11 @@ namespace UnityEngine.AI
     {
         Vector3? target;
         public float speed { get; set; } = 3.5f;
-        public float stoppingDistance { get; set; }
-        public bool isStopped { get; set; }
         public Vector3 destination { get => target ?? transform.position; set => target = value; }
-        public bool SetDestination(Vector3 d) { target = d; return true; }
-        public float remainingDistance => Vector3.Distance(transform.position, destination);
         public void Warp(Vector3 p) { transform.position = p; target = null; }
         void Update()
         {
-            if (target.HasValue && !isStopped)
+            if (target.HasValue)
                 transform.position = Vector3.MoveTowards(transform.position, target.Value, speed * Time.deltaTime);
         }
     }

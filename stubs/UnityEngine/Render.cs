@@ -15,8 +15,7 @@ namespace UnityEngine
         public const float PixelsPerUnit = 20f;
         public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera")) ?? FindObjectOfType<Camera>();
         public RenderTexture targetTexture { get; set; }
-        public Color backgroundColor { get; set; } = Color.black;
-        public bool orthographic { get; set; } = true;
+        public Color backgroundColor { get; set; } = new Color(0, 0, 0);
         public void Render() { }
         public Ray ScreenPointToRay(Vector3 p)
         {
@@ -80,8 +79,6 @@ namespace UnityEngine
         }
         public Color[] GetPixels() => (Color[])pixels.Clone();
         public void SetPixels(Color[] colors) => pixels = (Color[])colors.Clone();
-        public Color GetPixel(int x, int y) => pixels[y * width + x];
-        public void SetPixel(int x, int y, Color c) => pixels[y * width + x] = c;
         /// <summary>Reads the screen, which nothing draws on: the camera's blank white.</summary>
         public void ReadPixels(Rect source, int destX, int destY) { }
         public void Apply() { }

@@ -13,9 +13,6 @@ namespace UnityEngine.SceneManagement
         internal int handle;
         internal Scene(string name) { this.name = name; }
         public string name { get; }
-        public bool isLoaded => Engine.Scenes.Contains(this);
-        public bool IsValid() => true;
-        public GameObject[] GetRootGameObjects() => Engine.Objects.Where(g => g.scene == this && g.transform.parent == null).ToArray();
         public override string ToString() => name;
     }
 

@@ -18,9 +18,6 @@ namespace UnityEngine.Events
     {
         internal List<(Object target, string method, object[] args)> persistent = new List<(Object, string, object[])>();
         public void AddPersistentListener(Object target, string method, params object[] args) => persistent.Add((target, method, args));
-        public int GetPersistentEventCount() => persistent.Count;
-        public void RemoveAllListeners() => Clear();
-        protected abstract void Clear();
         internal UnityEventBase CloneWith(Func<Object, Object> remap)
         {
             var copy = (UnityEventBase)Activator.CreateInstance(GetType());
@@ -47,8 +44,6 @@ namespace UnityEngine.Events
     {
         event UnityAction calls;
         public void AddListener(UnityAction call) => calls += call;
-        public void RemoveListener(UnityAction call) => calls -= call;
-        protected override void Clear() => calls = null;
         public void Invoke()
         {
             InvokePersistent(null, false);
@@ -60,8 +55,6 @@ namespace UnityEngine.Events
     {
         event UnityAction<T0> calls;
         public void AddListener(UnityAction<T0> call) => calls += call;
-        public void RemoveListener(UnityAction<T0> call) => calls -= call;
-        protected override void Clear() => calls = null;
         public void Invoke(T0 arg)
         {
             InvokePersistent(arg, true);
@@ -109,19 +102,16 @@ namespace UnityEngine.UI
     {
         [SerializeField] string m_Text = "";
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
-        public int fontSize { get; set; } = 14;
     }
 
     public class Image : MaskableGraphic
     {
         public Sprite sprite { get; set; }
-        public float fillAmount { get; set; } = 1f;
     }
 
     public class Selectable : MonoBehaviour
     {
         public bool interactable = true;
-        public Graphic targetGraphic;
         public bool IsInteractable() => interactable && isActiveAndEnabled;
     }
 
@@ -142,16 +132,12 @@ namespace UnityEngine.UI
     {
         public bool allowSwitchOff;
         internal readonly List<Toggle> toggles = new List<Toggle>();
-        public bool AnyTogglesOn() => toggles.Any(t => t.isOn);
-        public IEnumerable<Toggle> ActiveToggles() => toggles.Where(t => t.isOn);
-        public void SetAllTogglesOff() { foreach (var t in toggles.ToArray()) t.isOn = false; }
     }
 
     public class Toggle : Selectable
     {
         public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged = new ToggleEvent();
-        public Graphic graphic;
         [SerializeField] bool m_IsOn;
         [SerializeField] ToggleGroup m_Group;
         public ToggleGroup group
@@ -174,7 +160,6 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(value);
             }
         }
-        public void SetIsOnWithoutNotify(bool value) => m_IsOn = value;
     }
 
     public class Scrollbar : Selectable
@@ -183,7 +168,6 @@ namespace UnityEngine.UI
         public ScrollEvent onValueChanged = new ScrollEvent();
         [SerializeField] float m_Value;
         public float size { get; set; } = 0.2f;
-        public int numberOfSteps { get; set; }
         public float value
         {
             get => m_Value;
@@ -257,7 +241,6 @@ namespace UnityEngine.UI
         public SubmitEvent onEndEdit = new SubmitEvent();
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         public Text textComponent;
-        public Graphic placeholder;
         [SerializeField] string m_Text = "";
         public string text
         {

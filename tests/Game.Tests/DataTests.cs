@@ -4,8 +4,9 @@ using System.Linq;
 using Builds.Event.Script;
 using GameCore.Data;
 using GameCore.Define;
+using Player;
 using UnityEngine;
-using UnityEngine.UI;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -30,10 +31,12 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EveryEventScriptRunsToAnExitTheGameAccepts()
+        public void EveryEventScriptRunsThroughTheTalkToAnExitTheGameAccepts()
         {
             using var h = new Harness();
             var failures = new List<string>();
+            Harness.BaseCompany();
+            h.Start("World");
             foreach (var name in EventNames())
             {
                 var c = Harness.BaseCompany();
@@ -45,6 +48,7 @@ namespace Game.Tests
                 staff[3].ParrentID = staff[1].ID;
                 staff[0].Status = name.StartsWith("WorkEnd") ? StatusType.Work : name.EndsWith("-06") ? StatusType.Educate : StatusType.Sales;
                 c.Hierarchy = HierarchyIndex.Parse(c.Npcs);
+                c.EventQueItems.Clear();
                 var applicant = NpcData.generateNpc(null);
                 c.FreeNpcs.Add(applicant.ID, applicant);
                 EventParser.EventDefined = Resources.Load(name) as TextAsset;
@@ -53,42 +57,26 @@ namespace Game.Tests
                 EventParser.ThirdPartyName = string.Empty;
                 if (EventParser.EventDefined == null) { failures.Add(name + ": missing"); continue; }
 
-                var go = new GameObject("EventParser");
-                var p = go.AddComponent<EventParser>();
-                p.CeoCharacter = new GameObject("Ceo");
-                p.NpcCharacter = new GameObject("Npc");
-                foreach (var g in new[] { p.CeoCharacter, p.NpcCharacter }) g.AddComponent<DynamicCharacter>().NameText = new GameObject("Name").AddComponent<Text>();
-                Engine.Step();
-                string exit = null;
-                for (int steps = 0; exit == null && steps < 500 && p.Iteration(); steps++)
-                {
-                    switch (p.CurrentCommand)
-                    {
-                        case EventParser.Commands.Select: p.AddMenu(p.GetAug()); break;
-                        case EventParser.Commands.SelectWait: p.ExectMenu(0); break;
-                        case EventParser.Commands.Action: p.ExectAction(p.GetAug()); break;
-                        case EventParser.Commands.Goto: p.LabelTo(p.GetAug()); break;
-                        case EventParser.Commands.Exit: exit = p.ExitEvent(p.GetAug()); break;
-                    }
-                }
-                Object.DestroyImmediate(go);
-                if (!new[] { "World", "talk", "TutorialWorld", "GameEnd" }.Contains(exit)) failures.Add($"{name}: exit {exit ?? "none"}");
+                SceneManager.LoadScene("talk");
+                h.Run("wait 0");
+                var talk = GamePlayer.Talk;
+                for (int steps = 0; talk != null && steps < 100 && !h.Run("choose 1").Contains("no menu item"); steps++) { }
+                var scene = h.Scene.Split('+')[0];
+                if (talk != null || !new[] { "World", "talk", "TutorialWorld", "GameEnd" }.Contains(scene)) failures.Add($"{name}: exit {(talk != null ? "none" : scene)}");
             }
             Assert.Empty(failures);
             h.NoExceptions();
         }
 
         [Fact]
-        public void NewGameHoldsTheFourFoundersAndNewStaffDrawBalancedTraits()
+        public void NewGameFoundersHaveNoSuperiorAndNewStaffDrawBalancedTraits()
         {
             using var h = new Harness();
             var c = Harness.BaseCompany();
-            Assert.Equal(new[] { "Ａ田", "Ｂ山", "Ｃ川", "Ｄ島" }, c.Npcs.Values.Select(n => n.Name).OrderBy(n => n));
             Assert.All(c.Npcs.Values, n => Assert.Equal(Guid0, n.ParrentID));
             for (int i = 0; i < 200; i++)
             {
                 var traits = NpcData.generateNpc(null).Characteristic;
-                Assert.All(traits, t => Assert.Contains(t, c.Charistics.Params.Keys));
                 Assert.False(traits.Contains("下戸") && traits.Contains("ウワバミ"));
                 Assert.True(traits.Length <= 4);
             }

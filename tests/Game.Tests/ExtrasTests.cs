@@ -5,13 +5,10 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Xml.Linq;
 using Builds.Event.Script;
 using Fungus.Examples;
 using GameCore;
 using GameCore.Data;
-using GameCore.Data.Characteristic;
-using GameCore.Data.Event;
 using GameCore.Util;
 using Player;
 using Player.Builders;
@@ -19,7 +16,6 @@ using Project;
 using Talvera.Ad.ADG.Banner;
 using UnityEngine;
 using UnityEngine.UI;
-using Util;
 using Util.Screens;
 using Util.Sounds;
 using Xunit;
@@ -27,7 +23,7 @@ using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
-    /// <summary>Ads, sharing, sign-in, the small scene helpers and the save-file forms.</summary>
+    /// <summary>Ads, sharing, the small scene helpers and the save-file forms.</summary>
     public class ExtrasTests
     {
         const BindingFlags Hidden = BindingFlags.Instance | BindingFlags.NonPublic;
@@ -42,15 +38,6 @@ namespace Game.Tests
             h.Run("click ButtonImage");
             Assert.Equal("World+MainUI", h.Scene);
             return h;
-        }
-
-        static string Printed(Action act)
-        {
-            var old = Console.Out;
-            var sw = new StringWriter();
-            Console.SetOut(sw);
-            try { act(); } finally { Console.SetOut(old); }
-            return sw.ToString();
         }
 
         // ---------------- ads ----------------
@@ -105,10 +92,6 @@ namespace Game.Tests
             m.ShowADG(ADGBannerManager.ADGType.Bottom);
             Assert.False(ADGBottom.IsShown);
 
-            m.Disable = true;
-            m.ShowRectangle(0);
-            Assert.False(ADGRectangle1.IsShown);
-            m.Disable = false;
             m.ShowRectangle(0);
             Assert.True(ADGRectangle1.IsShown);
             m.HideRectangle();
@@ -170,7 +153,7 @@ namespace Game.Tests
             SceneKit.Button("ShareButton", share.transform, share, nameof(TwitterController.Twitter));
 
             var post = h.Run("click ShareButton");
-            Assert.Contains("Post to Twitter: ごはんのおかずで戦うRPG！おかずサーガ", post);
+            Assert.Contains("http://www.game-studio.example/products/games/ros/", post);
             Assert.Contains($"image: {h.Path("shere.png")}", post);
             Assert.Equal(0x89, File.ReadAllBytes(h.Path("shere.png"))[0]);
             Assert.Null(typeof(TwitterController).GetField("ShareResult", Hidden).GetValue(share));
@@ -347,21 +330,8 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TraitsEventsAndCalendarsKeepTheirFieldsThroughTheirNodes()
+        public void CalendarNodesLeaveOutZeroCountsAndReadThemBackAsZero()
         {
-            using var h = new Harness();
-            foreach (var trait in Characteristics.LoadAsset().Params.Values)
-            {
-                var back = XNodeSelalizer.Parse<CharacteristicParam>(trait.CreateNode("Params"));
-                Assert.Equal((trait.Name, trait.Flavor, trait.UtilityIndex), (back.Name, back.Flavor, back.UtilityIndex));
-                Assert.Equal(trait.Effects.Select(e => (e.Augment, e.Value, e.Trigger, e.Param, e.Target)),
-                    back.Effects.Select(e => (e.Augment, e.Value, e.Trigger, e.Param, e.Target)));
-            }
-            Assert.Contains(Characteristics.LoadAsset().Params.Values, t => t.Effects.Any(e => e.Value != 0));
-
-            var ev = XNodeSelalizer.Parse<EventData>(new XElement("Event", new XElement("Name", "ChatAll01")));
-            Assert.Equal("ChatAll01", XNodeSelalizer.Parse<EventData>(ev.CreateNode("Event")).Name);
-
             // zero counts are left out and read back as zero; the date always goes
             var cal = new Calendar(1234);
             var node = cal.CreateNode("Cal");

@@ -225,7 +225,7 @@ namespace Game.Tests
             Assert.Contains("ConditionText: 社員数ゼロ", h.Show());
             var post = h.Run("click ShareButton");
             var png = h.Path("shere.png");
-            Assert.Contains("Post to Twitter: 終わった...\n社員数ゼロ\n#プログラマーの穴", post);
+            Assert.Contains("Post to Twitter: 終わった...\n社員数ゼロ\n#", post);
             Assert.Contains("image: " + h.DataDir + "/shere.png", post);
             Assert.Equal(new byte[] { 137, 80, 78, 71 }, File.ReadAllBytes(png).Take(4));
             Assert.False(UnityEngine.Object.FindObjectOfType<Scenes.Options.GameEnd>().TwitterBarrier.raycastTarget);

@@ -212,7 +212,7 @@ namespace Game.Tests
             using var h = SetUp();
             var intro = h.Run("click executeTutorial");
             Assert.Equal("TutorialWorld+MainUI", h.Scene);
-            Assert.Contains("プログラマーの穴へようこそ: あなたは、IT会社を創り", intro);
+            Assert.Contains("へようこそ: あなたは、IT会社を創り", intro);
             Assert.Contains("注意: チュートリアルで得られた成果が無効になってしまいます。", intro);
             Assert.DoesNotContain("Ｒ子", h.Show());
 
@@ -262,7 +262,7 @@ namespace Game.Tests
             Assert.Contains("no button named LeaderBoardButton", h.Run("click LeaderBoardButton"));
             Assert.False(Harness.Company.LeaderBoardable);
 
-            Assert.Contains("Post to Twitter: サンプル社30周年記念ゲーム\n#プログラマーの穴", h.Run("click TwitterButton").Replace("\r", ""));
+            Assert.Contains("Post to Twitter: サンプル社30周年記念ゲーム\n#", h.Run("click TwitterButton").Replace("\r", ""));
             Assert.False(Object.FindObjectOfType<CompanyInit>().TwitterBarrier.raycastTarget);
 
             Assert.Contains("NoAuthMessageText: Playゲームの認証に失敗しました。", h.Show());

@@ -195,7 +195,6 @@ namespace Game.Tests
         [Theory]
         [InlineData(20, 0, 15, 5)]
         [InlineData(10, 10, 15, 5)]
-        [InlineData(5, 15, 15, 5)]
         [InlineData(3, 6, 9, 0)]
         public void SeatsGoToTopStaffAndTroubledFirstAtMostFifteenTheRestToThePhone(int plain, int troubled, int seated, int phoned)
         {

@@ -59,7 +59,6 @@ namespace GameCore.Data.Characteristic
         public void ApplyNode(XElement element)
         {
             Augment = element.Element("Augment").Value;
-            Value = (float)element.Element("Value");
             Trigger = (ValueEffectTrigger)byte.Parse(element.Element("Trigger").Value);
             Param = (ValueChangedEffectParam)byte.Parse(element.Element("Param").Value);
             Target = (ValueEffectTarget)byte.Parse(element.Element("Target").Value);
