@@ -1,7 +1,6 @@
 // Stands in for Unity's Social API (UnityEngine.Social, UnityEngine.SocialPlatforms.ILocalUser): sign-in succeeds
 // locally unless a test sets RefuseSignIn; leaderboard scores and achievement progress are kept in memory, and the
-// leaderboard and achievement
-// screens print them.
+// leaderboard and achievement screens print them.
 using System;
 using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
@@ -29,55 +28,37 @@ namespace UnityEngine
 
         public static ILocalUser localUser => user;
 
-        public static void ReportScore(long score, string board, Action<bool> callback)
+        public static void ReportScore(long score, string board, Action<bool> callback) => KeepBest(scores, board, score, callback);
+
+        public static void ReportProgress(string achievementID, double value, Action<bool> callback) => KeepBest(progress, achievementID, value, callback);
+
+        public static void ShowLeaderboardUI() => Print("Leaderboards:", "  (no scores)", scores);
+
+        public static void ShowAchievementsUI() => Print("Achievements:", "  (no progress)", progress);
+
+        /// <summary>Keeps the higher of the kept and the reported value; refused without a sign-in.</summary>
+        static void KeepBest<T>(SortedDictionary<string, T> kept, string id, T value, Action<bool> callback) where T : IComparable<T>
         {
             if (!user.authenticated)
             {
                 callback?.Invoke(false);
                 return;
             }
-            if (!scores.TryGetValue(board, out long best) || best < score)
+            if (!kept.TryGetValue(id, out T best) || best.CompareTo(value) < 0)
             {
-                scores[board] = score;
+                kept[id] = value;
             }
             callback?.Invoke(true);
         }
 
-        public static void ReportProgress(string achievementID, double value, Action<bool> callback)
+        static void Print<T>(string title, string none, SortedDictionary<string, T> kept)
         {
-            if (!user.authenticated)
+            Console.WriteLine(title);
+            if (kept.Count == 0)
             {
-                callback?.Invoke(false);
-                return;
+                Console.WriteLine(none);
             }
-            if (!progress.TryGetValue(achievementID, out double best) || best < value)
-            {
-                progress[achievementID] = value;
-            }
-            callback?.Invoke(true);
-        }
-
-        public static void ShowLeaderboardUI()
-        {
-            Console.WriteLine("Leaderboards:");
-            if (scores.Count == 0)
-            {
-                Console.WriteLine("  (no scores)");
-            }
-            foreach (var score in scores)
-            {
-                Console.WriteLine($"  {score.Key}: {score.Value}");
-            }
-        }
-
-        public static void ShowAchievementsUI()
-        {
-            Console.WriteLine("Achievements:");
-            if (progress.Count == 0)
-            {
-                Console.WriteLine("  (no progress)");
-            }
-            foreach (var item in progress)
+            foreach (var item in kept)
             {
                 Console.WriteLine($"  {item.Key}: {item.Value}");
             }

@@ -15,7 +15,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitFor;
         internal float resumeAt;
@@ -174,7 +173,7 @@ namespace UnityEngine
                     }
                     else if (awoken.Contains(mb))
                     {
-                        StopCoroutines(mb, null);
+                        StopCoroutines(mb);
                         if (mb.enabled) Message(mb, "OnDisable");
                     }
                 }
@@ -215,7 +214,7 @@ namespace UnityEngine
             if (c.destroyed) return;
             if (c is MonoBehaviour mb && awoken.Contains(mb))
             {
-                StopCoroutines(mb, null);
+                StopCoroutines(mb);
                 if (active && mb.enabled) Message(mb, "OnDisable");
                 Message(mb, "OnDestroy");
             }
@@ -226,7 +225,7 @@ namespace UnityEngine
         // ---------------- coroutines ----------------
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var co = new Coroutine { owner = owner, root = routine, frame = Frame };
+            var co = new Coroutine { owner = owner, frame = Frame };
             co.stack.Push(routine);
             if (!owner.gameObject.activeInHierarchy) { Debug.LogError($"Coroutine couldn't be started because the the game object '{owner.name}' is inactive!"); return co; }
             Routines.Add(co);
@@ -234,9 +233,9 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
-            foreach (var co in Routines.Where(c => c.owner == owner && (routine == null || c.root == routine))) co.stopped = true;
+            foreach (var co in Routines.Where(c => c.owner == owner)) co.stopped = true;
         }
 
         static void RunCoroutines()
