@@ -23,6 +23,20 @@ namespace Player.Builders
             return r;
         }
 
+        /// <summary>The role popup that the list and the detail panel both hold: four radios in one group,
+        /// the superior list, OK and close, wired to the owner's methods of the same names.</summary>
+        static (Toggle none, Toggle leader, Toggle manager, Toggle director, Dropdown superiors) RollPopup(Transform roll, MonoBehaviour owner)
+        {
+            var group = roll.gameObject.AddComponent<ToggleGroup>();
+            var radios = new[] { "NoneRadio", "LeaderRadio", "ManagerRadio", "DirectorRadio" }.Select(n => Radio(n, roll, group)).ToArray();
+            foreach (var r in radios)
+                On(r.onValueChanged, owner, nameof(CharacterDeploy.OnValueChangeRoll));
+            var superiors = Part<Dropdown>("SuperiorList", roll);
+            Button("RollOk", roll, owner, nameof(CharacterDeploy.ExecuteChangeRoll));
+            Button("RollClose", roll, owner, nameof(CharacterDeploy.SubRollClose));
+            return (radios[0], radios[1], radios[2], radios[3], superiors);
+        }
+
         /// <summary>The row template: the name on its button (opening the row), then four label/value pairs.</summary>
         static GameObject Row(Transform prefabs)
         {
@@ -78,17 +92,7 @@ namespace Player.Builders
             deploy.ChangePopUp = Obj("ChangePopUp", t, false);
             var popup = deploy.ChangePopUp.transform;
             deploy.RollPopup = Obj("RollPopup", popup, false);
-            var roll = deploy.RollPopup.transform;
-            var group = roll.gameObject.AddComponent<ToggleGroup>();
-            deploy.NoneRadio = Radio("NoneRadio", roll, group);
-            deploy.LeaderRadio = Radio("LeaderRadio", roll, group);
-            deploy.ManagerRadio = Radio("ManagerRadio", roll, group);
-            deploy.DirectorRadio = Radio("DirectorRadio", roll, group);
-            foreach (var r in new[] { deploy.NoneRadio, deploy.LeaderRadio, deploy.ManagerRadio, deploy.DirectorRadio })
-                On(r.onValueChanged, deploy, nameof(CharacterDeploy.OnValueChangeRoll));
-            deploy.SuperiorList = Part<Dropdown>("SuperiorList", roll);
-            Button("RollOk", roll, deploy, nameof(CharacterDeploy.ExecuteChangeRoll));
-            Button("RollClose", roll, deploy, nameof(CharacterDeploy.SubRollClose));
+            (deploy.NoneRadio, deploy.LeaderRadio, deploy.ManagerRadio, deploy.DirectorRadio, deploy.SuperiorList) = RollPopup(deploy.RollPopup.transform, deploy);
 
             deploy.SalaryBonusPopup = Obj("SalaryBonusPopup", popup, false);
             var sb = deploy.SalaryBonusPopup.transform;
@@ -144,17 +148,7 @@ namespace Player.Builders
             detail.ChangePopUp = Obj("ChangePopUp", t, false);
             var popup = detail.ChangePopUp.transform;
             detail.RollPopup = Obj("RollPopup", popup, false);
-            var roll = detail.RollPopup.transform;
-            var group = roll.gameObject.AddComponent<ToggleGroup>();
-            detail.NoneRadio = Radio("NoneRadio", roll, group);
-            detail.LeaderRadio = Radio("LeaderRadio", roll, group);
-            detail.ManagerRadio = Radio("ManagerRadio", roll, group);
-            detail.DirectorRadio = Radio("DirectorRadio", roll, group);
-            foreach (var r in new[] { detail.NoneRadio, detail.LeaderRadio, detail.ManagerRadio, detail.DirectorRadio })
-                On(r.onValueChanged, detail, nameof(CharacterDetail.OnValueChangeRoll));
-            detail.SuperiorList = Part<Dropdown>("SuperiorList", roll);
-            Button("RollOk", roll, detail, nameof(CharacterDetail.ExecuteChangeRoll));
-            Button("RollClose", roll, detail, nameof(CharacterDetail.SubRollClose));
+            (detail.NoneRadio, detail.LeaderRadio, detail.ManagerRadio, detail.DirectorRadio, detail.SuperiorList) = RollPopup(detail.RollPopup.transform, detail);
 
             detail.State = Obj("State", popup, false);
             var state = detail.State.transform;
