@@ -128,7 +128,7 @@ namespace UnityEngine
 
     public static class ScreenCapture
     {
-        /// <summary>Writes the blank screen as a PNG to the path given.</summary>
-        public static void CaptureScreenshot(string filename) => File.WriteAllBytes(filename, new Texture2D(Screen.width / 10, Screen.height / 10).EncodeToPNG());
+        /// <summary>Writes the blank screen as a PNG where a phone does: a relative name under the persistent data folder.</summary>
+        public static void CaptureScreenshot(string filename) => File.WriteAllBytes(Path.Combine(Application.persistentDataPath, filename), new Texture2D(Screen.width / 10, Screen.height / 10).EncodeToPNG());
     }
 }

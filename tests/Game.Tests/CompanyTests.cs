@@ -231,8 +231,12 @@ namespace Game.Tests
             Open(h, "CompanyDetailButton");
             // Cancelling the dialog gives nothing.
             Assert.Contains("TicketNum: 0枚", h.Run("click AdViewButton", "click AdViewCloseButton", "show"));
-            // Opened a second time, the panel still adds one ticket a movie.
-            h.Run("click WorldButton", "click CompanyMenu", "click CompanyDetailButton", "click AdViewButton", "click AdViewExecuteButton");
+            // Opened a second time, and hidden and shown again, the panel still adds one ticket a movie.
+            h.Run("click WorldButton", "click CompanyMenu", "click CompanyDetailButton");
+            var panel = UnityEngine.Object.FindObjectOfType<Scenes.CompanyInfo.CompanyDetail>().gameObject;
+            panel.SetActive(false);
+            panel.SetActive(true);
+            h.Run("click AdViewButton", "click AdViewExecuteButton");
             Assert.Equal(1, co.MyCalendar.Tickets);
             // A movie finished after the panel closed adds nothing.
             h.Run("click WorldButton");

@@ -74,6 +74,7 @@ namespace Game.Tests
             using var h = new Harness();
             var c = Harness.BaseCompany();
             Assert.All(c.Npcs.Values, n => Assert.Equal(Guid0, n.ParrentID));
+            Assert.Equal(10f, c.Charistics.Params["技術マニア"].Effects[0].Value);
             for (int i = 0; i < 200; i++)
             {
                 var traits = NpcData.generateNpc(null).Characteristic;

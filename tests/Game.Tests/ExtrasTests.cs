@@ -160,6 +160,17 @@ namespace Game.Tests
             h.NoExceptions();
         }
 
+        [Fact]
+        public void ScreenCaptureByFileNameEndsOnceTheFileIsInTheDataFolder()
+        {
+            using var h = new Harness();
+            bool done = false;
+            IEnumerator Capture() { yield return ScreenShotUtil.CaptchaScreen("cap.png"); done = true; }
+            new GameObject("User").AddComponent<TaskUser>().StartCoroutine(Capture());
+            Engine.Step();
+            Assert.True(done && File.Exists(h.Path("cap.png")));
+        }
+
         // ---------------- game core helpers ----------------
 
         [Fact]

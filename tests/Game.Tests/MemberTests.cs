@@ -295,14 +295,14 @@ namespace Game.Tests
             Assert.Equal((36f, 11f), (a.Salary, a.Bonus));
             Assert.Equal(1536 + 14 * 4, a.Favor.Exp); // +7 and +7, at Lv 6 times 10 − 6
             h.Run("click ViewButton", "click UpOneSalary", "click DnOneBonus", "click SBOk");
-            Assert.Equal(1536 + 56 - 20, a.Favor.Exp); // a bonus cut makes it −10 whatever the salary did
+            Assert.Equal(1536 + 56 - 16, a.Favor.Exp); // a bonus cut costs 10 on top of the salary's +2
 
             h.Run("click ModeButton", "click ViewButton", "click SalaryButton", "type SBInput 5", "click SBOk");
             Assert.Contains("<SBInput: \"27\">", h.Show());
             Assert.Equal(37f, a.Salary);
             h.Run("click SBOk");
             Assert.Equal(27f, a.Salary);
-            Assert.Equal(1536 + 36 - 60, a.Favor.Exp); // cut of 10: −10 − 20, at Lv 6 times 6 − 4
+            Assert.Equal(1536 + 40 - 60, a.Favor.Exp); // cut of 10: −10 − 20, at Lv 6 times 6 − 4
             var bonus = h.Run("click BonusButton", "click DnOne", "click DnTen", "show");
             Assert.Contains("<SBInput: \"0\">", bonus);
             Assert.Contains(OutOfRange, bonus);
@@ -368,6 +368,10 @@ namespace Game.Tests
             Assert.Equal(StatusType.Work, Npc("出向中").Status);
             h.Run("choose 1");
             Assert.Equal((StatusType.Sales, 0), (Npc("出向中").Status, Npc("出向中").Price));
+            // The referrer's name still shows once the referrer has left.
+            Builds.Event.Script.EventParser.Npc = Npc("紹介者");
+            Harness.Company.EventExit("解雇");
+            Assert.Contains("WayToHire: 採用：社員紹介制度\n\n紹介者：紹介者", h.Run("click ActionMenu", "click MemberButton", "click ViewButton#2", "show"));
             h.NoExceptions();
         }
     }

@@ -228,6 +228,7 @@ namespace Game.Tests
             Assert.Contains("Post to Twitter: 終わった...\n社員数ゼロ\n#", post);
             Assert.Contains("image: " + h.DataDir + "/shere.png", post);
             Assert.Equal(new byte[] { 137, 80, 78, 71 }, File.ReadAllBytes(png).Take(4));
+            Assert.Null(RenderTexture.active);
             Assert.False(UnityEngine.Object.FindObjectOfType<Scenes.Options.GameEnd>().TwitterBarrier.raycastTarget);
             h.NoExceptions();
         }

@@ -183,6 +183,7 @@ namespace Game.Tests
             var gone = new NpcData { Name = "gone", Roll = RollType.Applicant };
             gone.Favor.Exp = 1290;
             c.FreeNpcs.Add(gone.ID, gone);
+            c.EventQueItems.Add(new EventQueItem { EventName = "Applicant01", ApplicantGuid = gone.ID });
             c.MyRecruit.OtherSite = true;
             c.Money = -60;
             float tech = sad.Technology.Exp, sales = poor.Sales.Exp;
@@ -191,7 +192,7 @@ namespace Game.Tests
             Assert.Equal(("退社願い01", "金欠社員", "Advice01", ""), (sad.Trouble, poor.Trouble, boss.Trouble, broke.Trouble));
             Assert.Equal((-50f, -40f, tech + 100, sales + 200), (poor.Money, broke.Money, sad.Technology.Exp, poor.Sales.Exp));
             Assert.True(boss.Money < 40);
-            Assert.False(c.FreeNpcs.ContainsKey(gone.ID) || c.MyRecruit.OtherSite);
+            Assert.False(c.FreeNpcs.ContainsKey(gone.ID) || c.MyRecruit.OtherSite || c.EventQueItems.Any(e => e.ApplicantGuid == gone.ID));
             Assert.Equal(3, XNodeSelalizer.ReadFrom<Company>(new FileInfo(h.Path("Save.bin"))).MyCalendar.WeekOfMonth);
         }
 

@@ -114,6 +114,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ContinueWhoseQueuedEventsAllLapsedGoesToTheWorld()
+        {
+            using var h = Continue(c =>
+            {
+                var working = c.Npcs.Values.First();
+                working.Status = StatusType.Work;
+                c.EventQueItems.Add(new EventQueItem { EventName = "OrderLv04-01", NpcGuid = working.ID });
+            });
+            Assert.Equal("World+MainUI", h.Scene);
+            h.NoExceptions();
+        }
+
+        [Fact]
         public void ContinueOfAnEndedGameOpensGameEndWithoutTheWorldMusic()
         {
             using var h = Continue(c => c.GameEndStatus = 1);

@@ -890,9 +890,9 @@ namespace GameCore.Data
             EventQueItem exeItem = null;
             string log = null;
             bool alive = false;
-            // Pops items from the front until one still applies. Events whose NPC has left, orders
-            // for working staff, work endings for non-working staff and officer events for plain
-            // members are dropped and logged.
+            // Pops items from the front until one still applies. Events whose NPC or applicant has
+            // left, orders for working staff, work endings for non-working staff and officer events
+            // for plain members are dropped and logged.
             while(!alive && this.EventQueItems.Count() > 0)
             {
                 exeItem = this.EventQueItems[0];
@@ -903,6 +903,10 @@ namespace GameCore.Data
                     // An NPC missing from Npcs is looked up in FreeNpcs, where fired staff are
                     // kept.
                     log += ":Npc=" + this.FreeNpcs[exeItem.NpcGuid].Name + ":解雇キャンセル";
+                }
+                else if(exeItem.ApplicantGuid != Guid.Empty && !this.FreeNpcs.ContainsKey(exeItem.ApplicantGuid))
+                {
+                    log += ":App=" + exeItem.ApplicantGuid + ":辞退キャンセル";
                 }
                 else if(exeItem.EventName.StartsWith("Order") && exeItem.NpcGuid != Guid.Empty && this.Npcs[exeItem.NpcGuid].Status == StatusType.Work)
                 {

@@ -242,8 +242,8 @@ namespace GameCore.Data
         public override void ApplyNode(XElement element)
         {
             base.ApplyNode(element);
-            Salary = float.Parse(element.Element("Salary").Value);
-            Bonus = float.Parse(element.Element("Bonus").Value);
+            Salary = float.Parse(element.Element("Salary").Value, System.Globalization.CultureInfo.InvariantCulture);
+            Bonus = float.Parse(element.Element("Bonus").Value, System.Globalization.CultureInfo.InvariantCulture);
             Favor = XNodeSelalizer.Parse<Value>(element.Element("Favor"));
             // ID is read from an attribute, not an element, matching how CreateNode writes it.
             ID = Guid.Parse(element.Attribute("ID").Value);
@@ -640,7 +640,7 @@ namespace GameCore.Data
 		public virtual void ApplyNode(XElement element)
 		{
 			Name = element.Element("Name").Value;
-			Money = float.Parse(element.Element("Money").Value);
+			Money = float.Parse(element.Element("Money").Value, System.Globalization.CultureInfo.InvariantCulture);
 			Price = int.Parse(element.Element("Price").Value);
 			Charisma = XNodeSelalizer.Parse<Value>(element.Element("Charisma"));
 			Leadership = XNodeSelalizer.Parse<Value>(element.Element("Leadership"));

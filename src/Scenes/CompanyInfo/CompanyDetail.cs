@@ -112,8 +112,8 @@ namespace Scenes.CompanyInfo
 		}
 
 		/// <summary>
-		/// Registers in OnEnable but unregisters in OnDestroy, so a disable and enable cycle adds
-		/// AdViewComplete to the Complete callback a second time.
+		/// Registers in OnEnable and unregisters in OnDisable, so AdViewComplete is added once
+		/// however often the panel is shown.
 		/// </summary>
 		void OnEnable()
 		{
@@ -124,7 +124,7 @@ namespace Scenes.CompanyInfo
 			SingletonMonoBehaviour<UnityIAPManager>.Instance.PurchaseProducts[0]._OnCompletePurchase = BuyClose;
 		}
 
-		void OnDestroy()
+		void OnDisable()
 		{
 			// 広告の再生終了
 			SingletonMonoBehaviour<ADGMovieManager>.Instance.CallBack[MovieCallBack.Complete] -= AdViewComplete;

@@ -619,7 +619,7 @@ namespace Scenes.Member
         private void contollButton()
         {
             //給与の上下ボタン制御
-            int dif = int.Parse(SalaryInput.text);
+            int.TryParse(SalaryInput.text, out int dif);
             if (dif <= minAmount)
             {
                 DnOneSalary.interactable = false;
@@ -642,7 +642,7 @@ namespace Scenes.Member
             }
 
             //賞与の上下ボタン制御
-            dif = int.Parse(BonusInput.text);
+            int.TryParse(BonusInput.text, out dif);
             if (dif <= 0)
             {
                 DnOneBonus.interactable = false;
@@ -679,10 +679,10 @@ namespace Scenes.Member
                 isBonus = true;
             }
 
-            int init = int.Parse(SalaryInput.text);
+            int.TryParse(SalaryInput.text, out int init);
             if (isBonus)
             {
-                init = int.Parse(BonusInput.text);
+                int.TryParse(BonusInput.text, out init);
             }
             int tmp = init + dif;
             bool FlugError = true;
@@ -741,9 +741,9 @@ namespace Scenes.Member
         public void ExecuteChangeSB()
         {
             // The confirmed values are read from SalaryText and BonusText, not from the input
-            // fields, and int.Parse throws if either text is not a whole number.
-            float Salary_new = int.Parse(SalaryText.text);
-            float Bonus_new = int.Parse(BonusText.text);
+            // fields; a text that is not a whole number counts as 0.
+            float Salary_new = int.TryParse(SalaryText.text, out int salaryTyped) ? salaryTyped : 0;
+            float Bonus_new = int.TryParse(BonusText.text, out int bonusTyped) ? bonusTyped : 0;
             float Salary_old = Npc.Salary;
             float Bonus_old = Npc.Bonus;
 
@@ -833,9 +833,8 @@ namespace Scenes.Member
                 }
                 else
                 {
-                    // Any bonus cut sets the value to −10 and discards the salary effect computed
-                    // above it.
-                    changevalue = -10f;
+                    // Any bonus cut costs 10 on top of the salary effect computed above it.
+                    changevalue -= 10f;
                 }
             }
 
@@ -1044,10 +1043,9 @@ namespace Scenes.Member
             if (SalaryLesser.isOn)
             {
                 flg = true;
-                // The "&&" binds tighter than "||", so this keeps working staff paid under 20 and
-                // also anyone, working or not, paid below HopeSalary().
-                npc = npc.Where(e => e.Status == StatusType.Work && e.Salary < 20f 
-                    || e.Salary < e.HopeSalary()).ToList();
+                // Keeps working staff paid under 20 or below HopeSalary().
+                npc = npc.Where(e => e.Status == StatusType.Work && (e.Salary < 20f 
+                    || e.Salary < e.HopeSalary())).ToList();
                 change_log = "給与不満";
             }
             if (BonusLesser.isOn)

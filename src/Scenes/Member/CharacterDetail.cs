@@ -192,7 +192,8 @@ namespace Scenes.Member
 			}
 			else if (Npc.HireReason.Equals("社員紹介制度"))
 			{
-				NpcData npcData3 = (from e in Company.Instance.Npcs
+				// A referrer who has left is kept in FreeNpcs.
+				NpcData npcData3 = (from e in Company.Instance.Npcs.Concat(Company.Instance.FreeNpcs)
 					where e.Value.RelationalID.Contains(Npc.ID)
 					select e.Value).First();
 				WayToHire.text = "採用：社員紹介制度\n\n紹介者：" + npcData3.Name;
@@ -564,10 +565,6 @@ namespace Scenes.Member
 			{
 				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SE.sound);
 			}
-			if (SingletonMonoBehaviour<SoundManager>.Instance.IsContainsSE(SE.sound))
-			{
-				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SE.sound);
-			}
 			ChangePopUp.SetActive(value: true);
 			State.SetActive(value: true);
 			switch (Npc.Status)
@@ -693,9 +690,9 @@ namespace Scenes.Member
 
 		private void contollButton()
 		{
-			// This throws if the field holds non-numeric text. Each direction's buttons are
-			// disabled together once a bound is reached.
-			int num = int.Parse(SBInput.text);
+			// Non-numeric text counts as 0. Each direction's buttons are disabled together once a
+			// bound is reached.
+			int.TryParse(SBInput.text, out int num);
 			if (num <= minAmount)
 			{
 				DnOne.interactable = false;
@@ -724,7 +721,7 @@ namespace Scenes.Member
 		/// </summary>
 		public void ChangeAmountButton(int dif)
 		{
-			int num = int.Parse(SBInput.text);
+			int.TryParse(SBInput.text, out int num);
 			int num2 = num + dif;
 			bool flag = true;
 			if (num2 < minAmount)
@@ -769,7 +766,7 @@ namespace Scenes.Member
 		/// </summary>
 		public void ExecuteSBChange()
 		{
-			float num = int.Parse(SBText.text);
+			float num = int.TryParse(SBText.text, out int typed) ? typed : 0;
 			bool flag = false;
 			float num2 = Npc.Salary;
 			if (SBTitleText.text == "賞与変更")

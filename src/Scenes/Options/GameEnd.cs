@@ -306,6 +306,7 @@ namespace Scenes.Options
         /// <param name="result"></param>
         void CompleteShare(bool result)
         {
+            ShareResult = null;
             TwitterBarrier.raycastTarget = false;
         }
     }

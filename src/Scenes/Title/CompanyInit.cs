@@ -137,7 +137,7 @@ namespace Scenes.Title
                 {
                     Debug.Log("init-URL");
                     //  Androidの場合のみ
-                    UnityWebRequest www = UnityWebRequest.Get(basePath);
+                    using UnityWebRequest www = UnityWebRequest.Get(basePath);
                     yield return www.SendWebRequest();
                     // 読み込んだテキスト出力
                     string resultString = www.downloadHandler.text;
@@ -184,8 +184,14 @@ namespace Scenes.Title
             }
             else if (Company.Instance.EventQueItems.Count != 0)
             {
-                // The value returned by EventQueExecute is used as the scene name.
+                // The value returned by EventQueExecute is used as the scene name. When every queued
+                // event has lapsed, the game goes on in the World, as at a week end.
                 nextScene = Company.Instance.EventQueExecute();
+                if (nextScene == string.Empty)
+                {
+                    nextScene = "World";
+                    Company.Instance.CheckTroubleCondition();
+                }
             }
             else
             {

@@ -45,6 +45,8 @@ namespace Util.Screens
 
             screenShot.ReadPixels(_rect, 0, 0);
             screenShot.Apply();
+            RenderTexture.active = null;
+            UnityEngine.Object.Destroy(rt);
             yield return screenShot;
         }
 
@@ -120,7 +122,8 @@ namespace Util.Screens
             }
             ScreenCapture.CaptureScreenshot(fileName);
 
-            yield return new WaitUntil(() => System.IO.File.Exists(fileName));
+            // On a device a relative name is saved under the persistent data folder.
+            yield return new WaitUntil(() => System.IO.File.Exists($"{Application.persistentDataPath}/{fileName}"));
         }
 
     }

@@ -59,6 +59,7 @@ namespace GameCore.Data.Characteristic
         public void ApplyNode(XElement element)
         {
             Augment = element.Element("Augment").Value;
+            Value = float.Parse(element.Element("Value").Value, System.Globalization.CultureInfo.InvariantCulture);
             Trigger = (ValueEffectTrigger)byte.Parse(element.Element("Trigger").Value);
             Param = (ValueChangedEffectParam)byte.Parse(element.Element("Param").Value);
             Target = (ValueEffectTarget)byte.Parse(element.Element("Target").Value);
@@ -229,7 +230,7 @@ namespace GameCore.Data.Characteristic
                 }
                 else if (indexValue > 0 && param.UtilityIndex < 0)
                 {
-                    if (param.UtilityIndex < -1 || (1 - indexValue) / 2 < 6 - result.Count())
+                    if (param.UtilityIndex < -1 || (1 + indexValue) / 2 < 6 - result.Count())
                     {
                         if (param.Name != "下戸" || drunkenSrf)
                         {

@@ -651,7 +651,7 @@ namespace Talvera.Ad.ADG.Banner{
                 if (Span.x == Span.y){
                     SpanCount = Span.x;
                 }else{
-                    SpanCount = UnityEngine.Random.Range(Span.x, Span.y);
+                    SpanCount = UnityEngine.Random.Range(Span.x, Span.y + 1);
                 }
             }
             NowSpan = 0;
@@ -689,10 +689,10 @@ namespace Talvera.Ad.ADG.Banner{
         public bool IsLoaded{get;set;}
 
         /// <summary>
-        /// IsLoaded comes last, so the span counter advances even when no interstitial has loaded
-        /// yet.
+        /// IsLoaded comes first, so the span counter does not advance while no interstitial has
+        /// loaded.
         /// </summary>
-        public override bool CheckShow => base.CheckShow && IsLoaded;
+        public override bool CheckShow => IsLoaded && base.CheckShow;
     }
 
     [Serializable]
