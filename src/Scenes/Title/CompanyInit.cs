@@ -184,16 +184,11 @@ namespace Scenes.Title
             }
             else if (Company.Instance.EventQueItems.Count != 0)
             {
-                // The value returned by EventQueExecute is used as the scene name. When every queued
-                // event has lapsed, the game goes on in the World, as at a week end.
+                // The value returned by EventQueExecute is used as the scene name. It is empty when
+                // every queued event has lapsed; the World below then follows, as at a week end.
                 nextScene = Company.Instance.EventQueExecute();
-                if (nextScene == string.Empty)
-                {
-                    nextScene = "World";
-                    Company.Instance.CheckTroubleCondition();
-                }
             }
-            else
+            if (nextScene == string.Empty)
             {
                 nextScene = "World";
                 Company.Instance.CheckTroubleCondition();
