@@ -55,7 +55,7 @@ namespace GameCore.Data
             // Saves the static instance, not necessarily this object.
             if (instance == null) return;
 
-            FileInfo fileInfo = new System.IO.FileInfo(System.IO.Path.Combine(UnityEngine.Application.persistentDataPath, "Save.bin"));
+            FileInfo fileInfo = new System.IO.FileInfo(System.IO.Path.Combine(UnityEngine.Application.persistentDataPath, GlobalConfiglation.SaveXmlFile));
             XNodeSelalizer.WriteTo(instance, fileInfo);
         }
 
@@ -376,16 +376,16 @@ namespace GameCore.Data
             toEnd--;
         }
         // 週末実行する
-        if ((rc & 1) != 0)
+        if ((rc & (int)GameDefines.Define.NextDayEvent.UpWeek) != 0)
         {
             // 週末スクリプトに影響するNpc行動を事前実行する
             this.WeekEndNpcThinking();
 
-            if ((rc & 2) != 0)
+            if ((rc & (int)GameDefines.Define.NextDayEvent.UpMonth) != 0)
             {
                 // 月末処理（給料日）を実行する
                 strGameEnd = this.MonthEnd(rc);
-                if ((rc & 16) != 0)
+                if ((rc & (int)GameDefines.Define.NextDayEvent.UpYear) != 0)
                 {
                     // チェックポイントの通過処理をする
                     if (this.Npcs.Count >= 100 && this.Npcs.Where(e => e.Value.Roll == RollType.Director).Count() >= 2 && this.Money >= 0)
@@ -653,7 +653,7 @@ namespace GameCore.Data
             #region "ボーナス判定"
             // Bonuses are paid only in months whose calendar flag has bit 8 set, and only when
             // every salary this month was paid.
-            if ((rc & 8) != 0 && !this.IsPayLate)
+            if ((rc & (int)GameDefines.Define.NextDayEvent.SetIncome) != 0 && !this.IsPayLate)
             {
                 // 賞与の合計を計算
                 float w1 = this.Npcs.Select(e=>e.Value).Sum(e => e.Bonus);
