@@ -165,9 +165,7 @@ namespace GameCore.Data
         // 日付更新 MainScreenでやってた
         public string DayEnd()
         {
-            string ret = "World";
-
-            return ret;
+            return "World";
         }
 
         // イベント画面の終了時処理
@@ -656,10 +654,10 @@ namespace GameCore.Data
             if ((rc & (int)GameDefines.Define.NextDayEvent.SetIncome) != 0 && !this.IsPayLate)
             {
                 // 賞与の合計を計算
-                float w1 = this.Npcs.Select(e=>e.Value).Sum(e => e.Bonus);
+                float bonusTotal = this.Npcs.Select(e=>e.Value).Sum(e => e.Bonus);
 
                 // 支払い可能な割合
-                float rate = (this.Money - limit)/w1;
+                float rate = (this.Money - limit)/bonusTotal;
                 if(rate > 1)
                 {
                     /// 上限を超えてるので1以下に設定する
@@ -670,11 +668,11 @@ namespace GameCore.Data
                 {
                     // The bonus is truncated to an int, so small bonuses at a low rate can round
                     // to 0 and are then skipped completely.
-                    int w2 = (int)(npc.Bonus * rate);
-                    if(w2 > 0)
+                    int paid = (int)(npc.Bonus * rate);
+                    if(paid > 0)
                     {
-                        Accumulated += w2;
-                        npc.Money += w2;
+                        Accumulated += paid;
+                        npc.Money += paid;
                         int sp = 2;
                         if(rate == 1)
                         {
@@ -682,10 +680,10 @@ namespace GameCore.Data
                             sp += 3;
                         }
                         float hb = npc.HopeBonus();
-                        if(hb <= w2)
+                        if(hb <= paid)
                         {
                             // 希望額以上なら成長させる
-                            int w = (int)(w2 - hb) + 10;
+                            int w = (int)(paid - hb) + 10;
                             npc.MoveTechnology(w);
                             sp += w * 2;
                         }
@@ -751,7 +749,7 @@ namespace GameCore.Data
                         if(npc.RelationalID.Contains(member.ID))
                         {
                             /// 親族であれば、メンバー向け補正が入る
-                            ex =(int)((float)ex * 1.5f);
+                            ex =(int)(ex * 1.5f);
                         }
                         member.MoveFavor(ex);
                         // The ex / 2 factor only has an effect once the officer's level is 8 or
@@ -1124,7 +1122,7 @@ namespace GameCore.Data
                         var ei = new EventQueItem();
                         // Builds the script name from level and difficulty. For example,
                         // Technology 5 and kind 3 give "OrderLv05-03".
-                        ei.EventName = string.Format("OrderLv{0:00}-{1:00}", (int)npc.Technology.Lv, kind);
+                        ei.EventName = string.Format("OrderLv{0:00}-{1:00}", npc.Technology.Lv, kind);
                         ei.NpcGuid = npc.ID;
                         ei.ThirdParty = "営業先顧客";
                         EventQueItems.Add(ei);
@@ -1134,14 +1132,14 @@ namespace GameCore.Data
                 {
                     // アピール目的で営業の案件を持ってくる
                     var ei = new EventQueItem();
-                    ei.EventName = string.Format("OrderLv{0:00}-06", (int)npc.Technology.Lv);
+                    ei.EventName = string.Format("OrderLv{0:00}-06", npc.Technology.Lv);
                     ei.NpcGuid = npc.ID;
                     ei.ThirdParty = "営業先顧客";
                     EventQueItems.Add(ei);
                 }
                 // 業務終了処理
                 else if (npc.Status == StatusType.Work) {
-                    bool ret = false;
+                    bool workEndDecided = false;
                     // 月単位の確率事象を１週間分に変化させる
                     var passMonth = this.MyCalendar.PassMonth(npc.PassDate);
                     // Below price 50, the weekly end chance stays negative for a long time. For
@@ -1160,7 +1158,7 @@ namespace GameCore.Data
                         if(this.MyCalendar.WeekOfMonth == npc.PassDate.WeekOfMonth || UnityEngine.Random.Range(0, 100) < 20)
                         {
                             // 契約満了のイベントを入れる
-                            ret = true;
+                            workEndDecided = true;
                             var ei = new EventQueItem();
                             ei.EventName = "WorkEnd01";
                             ei.NpcGuid = npc.ID;
@@ -1175,7 +1173,7 @@ namespace GameCore.Data
                         }
                     }
                     /// 単価がスキルより高い場合の契約終了判定
-                    if(!ret && passMonth > 0)
+                    if(!workEndDecided && passMonth > 0)
                     {
                         // 単価とスキルの差
                         int w = npc.Price - ((npc.Technology.Lv + 3) * 5);
@@ -1197,7 +1195,7 @@ namespace GameCore.Data
                         if(ending > 0 && UnityEngine.Random.Range(0, 1000) < ending)
                         {
                             // 契約切れイベントを入れる
-                            ret = true;
+                            workEndDecided = true;
 
                             // メンタル弱めは50%
                             if((sp && UnityEngine.Random.Range(0, 100) < 50)
@@ -1227,7 +1225,7 @@ namespace GameCore.Data
                         }
                     }
                     /// 単価がスキルより低いまま4か月を超えると不満を持つ
-                    if(!ret && passMonth > 4 && npc.Trouble == string.Empty)
+                    if(!workEndDecided && passMonth > 4 && npc.Trouble == string.Empty)
                     {
                         int w = (npc.Technology.Lv + 3) * 5 - npc.Price;
                         if(w < 0) w = 0;
@@ -1241,7 +1239,7 @@ namespace GameCore.Data
 
                         if(ending > 0 && UnityEngine.Random.Range(0, 1000) < ending)
                         {
-                            ret = true;
+                            workEndDecided = true;
                             npc.Trouble = "WorkEnd06";
                         }
                     }
