@@ -188,9 +188,7 @@ namespace GameCore.Data
         {
             int bass = basCal.calendarValue();
             int target = this.calendarValue();
-            int diff1 = target - bass;
-            var extcal = new Calendar(diff1);
-            return extcal;
+            return new Calendar(target - bass);
         }
 
         private Calendar diffManual(Calendar basCal)
@@ -237,9 +235,8 @@ namespace GameCore.Data
 
         public void Clear()
         {
-            int a = 0;
             // The chained assignment sets all four fields to 0.
-            DayOfWeek = a = WeekOfMonth = a = Month = YearNum = a;
+            DayOfWeek = WeekOfMonth = Month = YearNum = 0;
         }
 
         public string MessageString()
@@ -252,9 +249,9 @@ namespace GameCore.Data
             string result = string.Empty;
             // The limit is year 11, with month, week and day left at their default of 1. From year
             // 1, month 1, week 1, day 1 the result is "10年".
-            Calendar cal9999 = new Calendar();
-            cal9999.YearNum = 11;
-            Calendar diffCalendar = cal9999.diff(this);
+            Calendar limit = new Calendar();
+            limit.YearNum = 11;
+            Calendar diffCalendar = limit.diff(this);
             if (diffCalendar.YearNum > 0)
             {
                 result = result + diffCalendar.YearNum.ToString() + "年";
@@ -270,7 +267,7 @@ namespace GameCore.Data
 
         public string YmString()
         {
-            return (YearNum).ToString() + "年目" + Month.ToString() + "月";
+            return YearNum.ToString() + "年目" + Month.ToString() + "月";
         }
     }
 }
