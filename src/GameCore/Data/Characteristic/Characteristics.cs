@@ -67,14 +67,13 @@ namespace GameCore.Data.Characteristic
 
         public XElement CreateNode(string nodename)
         {
-            var result = new XElement(nodename
+            return new XElement(nodename
                 , new XElement("Augment", this.Augment)
                 , new XElement("Value", this.Value)
                 , new XElement("Trigger", (byte)this.Trigger)
                 , new XElement("Param", (byte)this.Param)
                 , new XElement("Target", (byte)this.Target)
                 );
-            return result;
         }
     }
 }
@@ -120,13 +119,12 @@ namespace GameCore.Data.Characteristic
 
         public XElement CreateNode(string nodename)
         {
-            var result = new XElement(nodename
+            return new XElement(nodename
                 , new XAttribute("Name", this.Name)
                 , new XElement("Flavor", this.Flavor)
                 , new XElement("UtilityIndex", UtilityIndex)
                 , this.Effects.Select(e => e.CreateNode("Effects"))
             );
-            return result;
         }
     }
 }
@@ -157,10 +155,9 @@ namespace GameCore.Data.Characteristic
 
         public XElement CreateNode(string nodename)
         {
-            var result = new XElement(nodename
+            return new XElement(nodename
                 , this.Params.Select(e => e.Value.CreateNode("Params"))
             );
-            return result;
 
         }
 
@@ -169,7 +166,7 @@ namespace GameCore.Data.Characteristic
             // The resource must exist as a TextAsset. Otherwise the null cast result fails on
             // .text.
             return XNodeSelalizer.Parse<Characteristics>(
-                XDocument.Parse((Resources.Load("UnShare/Define/Characteristic") as TextAsset).text).Root
+                XDocument.Parse((Resources.Load(GlobalConfiglation.CharacteristicXmlFile) as TextAsset).text).Root
                 );
 
         }
