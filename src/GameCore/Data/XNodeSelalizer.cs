@@ -38,7 +38,7 @@ namespace GameCore.Data
 
 
 
-            XDocument doc = new XDocument(new XElement[] { data.CreateNode("root") });
+            XDocument doc = new XDocument(new XElement[] { data.CreateNode(GlobalConfiglation.XmlRootNodeName) });
 
             using (FileStream fs = new FileStream(to.FullName, FileMode.CreateNew, FileAccess.Write))
             using (StreamWriter sw = new StreamWriter(new CryptoStream(fs, CreateAes().CreateEncryptor(), CryptoStreamMode.Write), GlobalConfiglation.DefaultEncoding))
@@ -58,7 +58,7 @@ namespace GameCore.Data
 
 
 
-            XDocument doc = new XDocument(new XElement[] { data.CreateNode("root") });
+            XDocument doc = new XDocument(new XElement[] { data.CreateNode(GlobalConfiglation.XmlRootNodeName) });
 
             using (FileStream fs = new FileStream(to.FullName, FileMode.CreateNew, FileAccess.Write))
             using (StreamWriter sw = new StreamWriter(fs, GlobalConfiglation.DefaultEncoding))
