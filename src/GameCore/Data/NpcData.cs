@@ -32,7 +32,7 @@ namespace GameCore.Data
         {
             float move = 0;
             if (moveExp == 0) return move;
-            move = (float)moveExp;
+            move = moveExp;
             // Positive technology gains get a rounded-up tenth added for this NPC's trait and
             // again for the supervisor's trait; for example, 25 becomes 28 and then 31. The
             // penalty trait then removes a rounded-down tenth. The order matters because each step
@@ -59,7 +59,7 @@ namespace GameCore.Data
         {
             float move = 0;
             if (moveExp == 0) return move;
-            move = (float)moveExp;
+            move = moveExp;
             if (move > 0 && Characteristic.Contains("窓際族"))
             {
                 move -= (int)(move / 10);
@@ -73,7 +73,7 @@ namespace GameCore.Data
         {
             float move = 0;
             if (moveExp == 0) return move;
-            move = (float)moveExp;
+            move = moveExp;
             if (move > 0 && Characteristic.Contains("窓際族"))
             {
                 move -= (int)(move / 10);
@@ -87,7 +87,7 @@ namespace GameCore.Data
         {
             float move = 0;
             if (moveExp == 0) return move;
-            move = (float)moveExp;
+            move = moveExp;
             if (move > 0 && Characteristic.Contains("窓際族"))
             {
                 move -= (int)(move / 10);
@@ -110,10 +110,10 @@ namespace GameCore.Data
             if (moveExp == 0) return move;
             int lv = Favor.Lv;
             float exp = Favor.Exp;
-            int num = ExcelCEOParamNum();
+            int reached = ExcelCEOParamNum();
             // Positive favor never moves when this NPC is at or above the president in every
             // parameter; losses still apply.
-            if (num == 0 && moveExp > 0)
+            if (reached == 0 && moveExp > 0)
             {
                 return move;
             }
@@ -131,7 +131,7 @@ namespace GameCore.Data
             }
             else
             {
-                move = (float)moveExp;
+                move = moveExp;
             }
             if (move > 4)
             {
@@ -150,18 +150,18 @@ namespace GameCore.Data
 
             // Already past the cap allowed by the reached-parameter count, so positive moves are
             // dropped entirely and nothing is logged.
-            if (move > 0 && num < 3 && lv > 10)
+            if (move > 0 && reached < 3 && lv > 10)
             {
                 return 0;
             }
-            if (move > 0 && num < 4 && lv > 14)
+            if (move > 0 && reached < 4 && lv > 14)
             {
                 return 0;
             }
             Favor.Exp += move;
             // The move crossed the cap this turn, so Exp is pinned just below the capped level,
             // and the returned move is recomputed from the old Exp so it shows the real change.
-            if (num < 3 && lv < 11)
+            if (reached < 3 && lv < 11)
             {
                 if(Favor.Lv > 10)
                 {
@@ -169,7 +169,7 @@ namespace GameCore.Data
                     move = Favor.Exp - exp;
                 }
             }
-            if (num < 4 && lv < 15)
+            if (reached < 4 && lv < 15)
             {
                 if (Favor.Lv > 14)
                 {
@@ -229,10 +229,10 @@ namespace GameCore.Data
         /// </summary>
         public void AddRelationalID(System.Guid applicantID)
         {
-            Guid[] _RelationalID = new Guid[RelationalID.Length + 1];
-            RelationalID.CopyTo(_RelationalID, 0);
-            _RelationalID[RelationalID.Length] = applicantID;
-            RelationalID = _RelationalID;
+            Guid[] extended = new Guid[RelationalID.Length + 1];
+            RelationalID.CopyTo(extended, 0);
+            extended[RelationalID.Length] = applicantID;
+            RelationalID = extended;
         }
 
         /// <summary>
@@ -248,7 +248,7 @@ namespace GameCore.Data
             // ID is read from an attribute, not an element, matching how CreateNode writes it.
             ID = Guid.Parse(element.Attribute("ID").Value);
             ParrentID = Guid.Parse(element.Element("ParrentID").Value);
-            Roll = (RollType)byte.Parse(element.Element("Roll").Value); ;
+            Roll = (RollType)byte.Parse(element.Element("Roll").Value);
             Status = (StatusType)byte.Parse(element.Element("Status").Value);
             UnPayed = bool.Parse(element.Element("UnPayed").Value);
             Characteristic = element.Elements("Characteristic").Select(e => e.Value).ToArray();
@@ -710,10 +710,10 @@ namespace GameCore.Data
 			switch ((byte)Elementary + (ExperiencePreferred?1:0))
 			{
 				case 1:
-					num = (int)(Lv + 1)/2;
+					num = (Lv + 1)/2;
 					break;
 				case 2:
-					num = (int)(Lv + 1) / 4;
+					num = (Lv + 1) / 4;
                     if (num < 1) num = 1;
                     break;
 				case 3:
