@@ -340,19 +340,19 @@ namespace GameCore.Data
 			npc.Name = NpcData.generateName(first, second);
 			npc.Money = 8 + UnityEngine.Random.Range(-2, 3);
 			// Four skill Exps are drawn around 1152 with spread 256. Each introducer level above 7
-			// adds up to m-1 per level, and each level below 7 subtracts it.
+			// adds up to range-1 per level, and each level below 7 subtracts it.
 			float[] exps = boxMullerRegularDistribution(4, 1152, 256);
 			if (introducer != null)
 			{
-				int m = 128;
+				int range = 128;
 				if (first > -1)
 				{
-					m = 192;
+					range = 192;
 				}
-				exps[0] += (introducer.Charisma.Lv - 7) * UnityEngine.Random.Range(0, m);
-                exps[1] += (introducer.Technology.Lv - 7) * UnityEngine.Random.Range(0, m);
-                exps[2] += (introducer.Sales.Lv - 7) * UnityEngine.Random.Range(0, m);
-                exps[3] += (introducer.Leadership.Lv - 7) * UnityEngine.Random.Range(0, m);
+				exps[0] += (introducer.Charisma.Lv - 7) * UnityEngine.Random.Range(0, range);
+                exps[1] += (introducer.Technology.Lv - 7) * UnityEngine.Random.Range(0, range);
+                exps[2] += (introducer.Sales.Lv - 7) * UnityEngine.Random.Range(0, range);
+                exps[3] += (introducer.Leadership.Lv - 7) * UnityEngine.Random.Range(0, range);
             }
             npc.Charisma.Exp = exps[0];
 			npc.Technology.Exp = exps[1];
@@ -473,14 +473,14 @@ namespace GameCore.Data
 			}
 			if (this.Roll != RollType.Member)
 			{
-				int m = ParamPointBase;
+				int premium = ParamPointBase;
 				// The role premium doubles for each byte step below 4: (byte)Roll 4 adds 10, 3
 				// adds 20, and 2 adds 40.
 				for (int i = 1; i < (5 - (byte)Roll); i++)
 				{
-					m *= 2;
+					premium *= 2;
 				}
-				Hope += m;
+				Hope += premium;
 			}
 			// Working staff are capped at 5 below Price.
 			if (this.Status == StatusType.Work)
@@ -571,7 +571,7 @@ namespace GameCore.Data
 		{
 			int v=0;
 			// Captured before the move only for the log comparison.
-			int o = Charisma.LvUp;
+			int oldLvUp = Charisma.LvUp;
 			v = v + Favor.LvUp * ParamPointBase*2;
 			if (Favor.Lv >= ParamPointBase)
 			{
@@ -618,7 +618,7 @@ namespace GameCore.Data
 			v = v + (5- (byte)Roll)*2;
 			v = v + ((byte)Status-1)*2;
 			MoveCharisma(v);
-			Debug.Log(Name + ":" + v.ToString() + ":" + o.ToString() + "->" +Charisma.LvUp.ToString());
+			Debug.Log(Name + ":" + v.ToString() + ":" + oldLvUp.ToString() + "->" +Charisma.LvUp.ToString());
 		}
 
 	}
