@@ -88,11 +88,11 @@ public class NPCFactory : MonoBehaviour
             // nodeCounter grows only for seated NPCs, so seat indexes stay consecutive with no
             // gaps.
             data.SeatPos = npc3DPoint(nodeCounter);
-            GameObject obj = Instantiate(NPCObject,ObjectDeplyTo);
-            obj.transform.localPosition=data.SeatPos;
-            obj.GetComponent<NPCInfo>().Npc=data;
+            GameObject npcObject = Instantiate(NPCObject,ObjectDeplyTo);
+            npcObject.transform.localPosition=data.SeatPos;
+            npcObject.GetComponent<NPCInfo>().Npc=data;
             GameObject info = Instantiate(NPCInfoObject,InfoDeployTo);
-            info.GetComponent<UIFollowTarget>().targetinfo=obj.GetComponent<NPCInfo>();
+            info.GetComponent<UIFollowTarget>().targetinfo=npcObject.GetComponent<NPCInfo>();
             nodeCounter++;
         }
         
@@ -217,12 +217,12 @@ public class NPCFactory : MonoBehaviour
             int cost=npcs.Sum(e=>e.Value.Price)-(int)npcs.Sum(e=>e.Value.Salary);
             // This is the number of weeks left in the month. On week 2 it is 3, so the warning
             // thresholds become 18 and 36.
-            int language=5-calendar.WeekOfMonth;
+            int weeksLeft=5-calendar.WeekOfMonth;
             if( after_money + cost < -(npcs.Count/2) ){
                 hint="給与払えませーん！！\n何か対策を！！";
-            }else if( after_money + cost < language*6){
+            }else if( after_money + cost < weeksLeft*6){
                 hint="給与遅配近いです！\n節約！節約！";
-            }else if( after_money + cost < language*12){
+            }else if( after_money + cost < weeksLeft*12){
                 hint="今月は余裕がありません\nきちんと資金計画を";
             }
             
@@ -231,7 +231,7 @@ public class NPCFactory : MonoBehaviour
                     // Bonuses are checked only after the plain salary checks pass, so a bonus
                     // warning never hides a salary warning.
                     cost-=(int)npcs.Sum(e=>e.Value.Bonus);
-                    if( after_money + cost < language*12){
+                    if( after_money + cost < weeksLeft*12){
                         hint="賞与月です\n賞与資金は大丈夫？";
                     }
                 }
@@ -247,7 +247,7 @@ public class NPCFactory : MonoBehaviour
             int fixedNum=(company.Leadership.Lv-7)/2;//本部長になれる統率力は１０から２ずつ足して１１〜で５になるので統率力７引いて２で割ると本部長数が求まる
             if(fixedNum>=presidentMargin && fixedNum<leaderNum+presidentMargin){//本部長の数以上で、部長の数以下で指名できない事はない
                 int leadersCount=npcs.Where(e=>e.Value.ParrentID==Guid.Empty && e.Value.Roll==RollType.Member).Count();
-                int membersCount=npcs.Where(e=>!(e.Value.Roll==RollType.Member)).Count();
+                int membersCount=npcs.Where(e=>e.Value.Roll!=RollType.Member).Count();
                 string possibleHarder=string.Empty;
                 if(membersCount>0){//メンバーがいる時、部下が４人未満の上司の名前を出す
                     List<NpcData> tmpNpc=npcs.Where(e=>e.Value.Roll!=RollType.Member && npcs.Where(f=>f.Value.ParrentID==e.Key).Count()<4)
@@ -256,16 +256,16 @@ public class NPCFactory : MonoBehaviour
                         possibleHarder = tmpNpc.First().Name;
                     }
                 }
-                bool levelMatch = npcs.Where(e=>e.Value.Roll==RollType.Member && e.Value.Favor.Lv >=8 && !(e.Value.Leadership.Lv <8)).Any();
+                bool levelMatch = npcs.Where(e=>e.Value.Roll==RollType.Member && e.Value.Favor.Lv >=8 && e.Value.Leadership.Lv >=8).Any();
                 if(leadersCount==0){
                     hint="組織が乱れちゃってます\n整理しましょう";
                 }else if(possibleHarder!=string.Empty){
                     hint="社長、お忙し過ぎでは？\n"+ possibleHarder + "さん、余力ありそう";
-                }else if(membersCount>0 && levelMatch!=false){
+                }else if(membersCount>0 && levelMatch){
                     hint="社長、お忙し過ぎでは？\n次のリーダー任命しましょ";
                 }else if(membersCount>0){
                     hint="社長、お忙し過ぎでは？\n次のリーダー育てなきゃ";
-                }else if(levelMatch!=false){
+                }else if(levelMatch){
                     hint="社長、お忙し過ぎでは？\nそろそろリーダーですよ";
                 }else{
                     hint="社長、お忙し過ぎでは？\n役職者を育てましょうよ";
