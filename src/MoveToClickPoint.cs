@@ -30,8 +30,8 @@ public class MoveToClickPoint : MonoBehaviour
         else if (Input.touchCount != 0)
         {
             // Only the first touch is considered, so other fingers are ignored.
-            var _touch = Input.touches.First();
-            if (_touch.phase == TouchPhase.Began)
+            var touch = Input.touches.First();
+            if (touch.phase == TouchPhase.Began)
             {
                 vec = Input.touches.First().position;
                 return true;
@@ -74,11 +74,11 @@ public class MoveToClickPoint : MonoBehaviour
 
     }
 
-    public static bool IsUGUIHit(Vector3 _scrPos)
+    public static bool IsUGUIHit(Vector3 screenPos)
     {
         // マウスで、UIオブジェクトをクリックしているか判定
         var eventData = new PointerEventData(EventSystem.current);
-        eventData.position = _scrPos;
+        eventData.position = screenPos;
         List<RaycastResult> results = new List<RaycastResult>();
         // Any UI raycast target counts as a hit, including non-interactive graphics that have
         // raycasting enabled.
