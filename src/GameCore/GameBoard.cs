@@ -19,14 +19,12 @@ namespace GameCore
         {
 			var rand = new System.Random();
 
-			var Names=
+			Npcs =
 				TmpNames
 				.OrderBy(e => rand.Next())
 				.Take(10)
 				.Select(e => new NpcData(){Name = e})
 				.ToArray();
-
-            Npcs = Names;
         }
 		
 		//*てきとーに
