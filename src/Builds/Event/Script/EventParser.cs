@@ -284,16 +284,16 @@ namespace Builds.Event.Script
             cmds[1] = cmds[1].Substring(3);
 
 
-            string obj = string.Empty;
+            string stat = string.Empty;
             if (cmds[0] == "経験値")
             {
                 // Collects the stat name up to the first operator; a 経験値 action with no operator
                 // runs off the end of the string.
                 for (int i = 0; cmds[1].Substring(i, 1) != "+" && cmds[1].Substring(i, 1) != "-" && cmds[1].Substring(i, 1) != "="; i++)
                 {
-                    obj += cmds[1].Substring(i, 1);
+                    stat += cmds[1].Substring(i, 1);
                 }
-                cmds[1] = cmds[1].Substring(obj.Length);
+                cmds[1] = cmds[1].Substring(stat.Length);
             }
             string expr = cmds[1].Substring(0, 1);
             float val = float.Parse(cmds[1].Substring(1));
@@ -304,7 +304,7 @@ namespace Builds.Event.Script
                 val *= -1;
             }
 
-            tempMsg = cmds[0] + ":" + target + ":" + obj + ":" + expr + ":" + val.ToString() + "->";
+            tempMsg = cmds[0] + ":" + target + ":" + stat + ":" + expr + ":" + val.ToString() + "->";
 
             Company comp = Company.Instance;
 
@@ -324,7 +324,7 @@ namespace Builds.Event.Script
                     }
                     updVal = comp.Money;
                 }
-                else if (obj == "カリスマ")
+                else if (stat == "カリスマ")
                 {
                     orgVal = comp.Charisma.Exp;
                     if (expr == "=")
@@ -337,7 +337,7 @@ namespace Builds.Event.Script
                     }
                     updVal = comp.Charisma.Exp;
                 }
-                else if (obj == "営業力")
+                else if (stat == "営業力")
                 {
                     orgVal = comp.Sales.Exp;
                     if (expr == "=")
@@ -350,7 +350,7 @@ namespace Builds.Event.Script
                     }
                     updVal = comp.Sales.Exp;
                 }
-                else if (obj == "統率力")
+                else if (stat == "統率力")
                 {
                     orgVal = comp.Leadership.Exp;
                     if (expr == "=")
@@ -363,7 +363,7 @@ namespace Builds.Event.Script
                     }
                     updVal = comp.Leadership.Exp;
                 }
-                else if (obj == "技術力")
+                else if (stat == "技術力")
                 {
                     orgVal = comp.Technology.Exp;
                     if (expr == "=")
@@ -390,7 +390,7 @@ namespace Builds.Event.Script
 
                 if (npc != null)
                 {
-                    npcEffect(npc, cmds[0], obj, expr, val, out orgVal, out updVal, null);
+                    npcEffect(npc, cmds[0], stat, expr, val, out orgVal, out updVal, null);
                 }
             }
 
@@ -404,15 +404,15 @@ namespace Builds.Event.Script
 
                     foreach(HierarchyIndex d in directs.Participant)
                     {
-                        List<HierarchyIndex> list = null;
+                        List<HierarchyIndex> participants = null;
                         if (target == "TRE")
                         {
-                            list = d.Participant;
+                            participants = d.Participant;
                         }
 
                         // orgVal and updVal end up reflecting only the last NPC touched and are
                         // used only for the log line.
-                        npcEffect(d.Npc, cmds[0], obj, expr, val, out orgVal, out updVal, list);
+                        npcEffect(d.Npc, cmds[0], stat, expr, val, out orgVal, out updVal, participants);
                     }
                 }
             }
@@ -425,7 +425,7 @@ namespace Builds.Event.Script
         /// The NPC path applies '=' as a move by the difference, e.g. exp 30 set to 50 calls Move
         /// with +20, so whatever Move* does besides changing exp also runs for assignments.
         /// </summary>
-        private void npcEffect(NpcData npc, string cmd, string obj, string expr, float val, out float org, out float upd, List<HierarchyIndex> participant)
+        private void npcEffect(NpcData npc, string cmd, string stat, string expr, float val, out float org, out float upd, List<HierarchyIndex> participant)
         {
             org = upd = 0;
 
@@ -443,7 +443,7 @@ namespace Builds.Event.Script
                 }
                 upd = npc.Money;
             }
-            else if (obj == "カリスマ")
+            else if (stat == "カリスマ")
             {
                 org = npc.Charisma.Exp;
                 if (expr == "=")
@@ -456,7 +456,7 @@ namespace Builds.Event.Script
                 }
                 upd = npc.Charisma.Exp;
             }
-            else if (obj == "営業力")
+            else if (stat == "営業力")
             {
                 org = npc.Sales.Exp;
                 if (expr == "=")
@@ -469,7 +469,7 @@ namespace Builds.Event.Script
                 }
                 upd = npc.Sales.Exp;
             }
-            else if (obj == "統率力")
+            else if (stat == "統率力")
             {
                 org = npc.Leadership.Exp;
                 if (expr == "=")
@@ -482,7 +482,7 @@ namespace Builds.Event.Script
                 }
                 upd = npc.Leadership.Exp;
             }
-            else if (obj == "技術力")
+            else if (stat == "技術力")
             {
                 org = npc.Technology.Exp;
                 if (expr == "=")
@@ -495,7 +495,7 @@ namespace Builds.Event.Script
                 }
                 upd = npc.Technology.Exp;
             }
-            else if (obj == "好意度")
+            else if (stat == "好意度")
             {
                 org = npc.Favor.Exp;
 
@@ -516,7 +516,7 @@ namespace Builds.Event.Script
             {
                 foreach (var d in participant)
                 {
-                    npcEffect(d.Npc, cmd, obj, expr, val, out org, out upd, d.Participant);
+                    npcEffect(d.Npc, cmd, stat, expr, val, out org, out upd, d.Participant);
                 }
             }
         }
