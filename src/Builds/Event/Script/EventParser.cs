@@ -638,42 +638,40 @@ namespace Builds.Event.Script
         private void variableSetter()
         {
             // 変数名と代入する処理部分で区切る
-            string[] s = Aug.Split(new char[] { '=' }, 2);
+            string[] parts = Aug.Split(new char[] { '=' }, 2);
 
             // 変数格納用
             object value = null;
             // The prefix is case-sensitive. Any other prefix still stores null under that name,
             // and a later bool or float cast on it would throw.
-            switch (s[0].Substring(0, 2))
+            switch (parts[0].Substring(0, 2))
             {
                 case "B.":// ブール型
                     {
-                        bool b = oneCondition(s[1]);
-                        value = b;
+                        value = oneCondition(parts[1]);
                         break;
                     }
                 case "F.":// 浮動小数型
                     {
-                        float f = anaFormula(s[1]);
-                        value = f;
+                        value = anaFormula(parts[1]);
                         break;
                     }
                 case "S.":// 文字列
                     {
-                        value = s[1];
+                        value = parts[1];
                         break;
                     }
                 default: // それ以外の変数名は認めない
                     break;
             }
 
-            if (VarMap.ContainsKey(s[0]))
+            if (VarMap.ContainsKey(parts[0]))
             {
-                VarMap[s[0]] = value;
+                VarMap[parts[0]] = value;
             }
             else
             {
-                VarMap.Add(s[0], value);
+                VarMap.Add(parts[0], value);
             }
         }
 
@@ -757,26 +755,23 @@ namespace Builds.Event.Script
 
             if (item.StartsWith(BoolNpcHasChara))
             {
-                int s = BoolNpcHasChara.Length;
+                int start = BoolNpcHasChara.Length;
                 // Removes the prefix and the trailing ")}", e.g. "${npc.HasCharacteristic(X)}"
                 // gives "X".
-                int e = item.Length - 2 - BoolNpcHasChara.Length;
-                string chara = item.Substring(s, e);
+                int length = item.Length - 2 - BoolNpcHasChara.Length;
+                string chara = item.Substring(start, length);
                 // Assumes Npc is set; a script using this with no Npc throws.
-                result = Npc.Characteristic.Contains(chara);
-                return result;
+                return Npc.Characteristic.Contains(chara);
             }
 
             if (item.Equals(BoolAppHasCharas))
             {
-                result = Applicant.Characteristic.Length > 0;
-                return result;
+                return Applicant.Characteristic.Length > 0;
             }
 
             if (item.Equals(BoolNpcIsIzumi))
             {
-                result = Npc.IsIsumi();
-                return result;
+                return Npc.IsIsumi();
             }
 
             // 変数を文字列として分離して値を確認
