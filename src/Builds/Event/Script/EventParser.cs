@@ -529,33 +529,33 @@ namespace Builds.Event.Script
         // -----------------------------------------------------------------
         public string ExitEvent(string ret)
         {
-            string tempMsg = string.Empty;
+            string sceneName = string.Empty;
 
             // Tutorial exits go to fixed scenes and skip Company.EventExit.
             if (ret.StartsWith("Tutorial"))
             {
                 if (ret.Equals("TutorialEnd"))
                 {
-                    tempMsg = "World";
+                    sceneName = "World";
                 }
                 else
                 {
-                    tempMsg = "TutorialWorld";
+                    sceneName = "TutorialWorld";
                 }
             }
             else
             {
-                tempMsg = Company.Instance.EventExit(ret);
+                sceneName = Company.Instance.EventExit(ret);
             }
 
-            if (tempMsg == "GameEnd")
+            if (sceneName == "GameEnd")
             {
                 if (SoundManager.Instance.IsPlayBGM(BGM.NOMAL_BGM))
                 {
                     SoundManager.Instance.StopBGM(BGM.NOMAL_BGM);
                 }
             }
-            return tempMsg;
+            return sceneName;
         }
 
         private void ConvertMessage()
@@ -813,20 +813,20 @@ namespace Builds.Event.Script
                 // other character leaves the loop reading no input and never ending.
                 if (iterator % 2 == 0)
                 {
-                    float num = 0;
+                    float operand = 0;
                     if (formula.StartsWith(VarPrefix))
                     {
                         // ana2Float consumes the matched variable text from formula through the
                         // ref parameter.
-                        num = ana2Float(ref formula);
+                        operand = ana2Float(ref formula);
                     }
                     else
                     {
                         // A non-digit that is not "${" yields 0 without consuming anything.
                         while (formula.Length > 0 && char.IsDigit(formula[0]))
                         {
-                            num *= 10;
-                            num += (formula[0] - '0');
+                            operand *= 10;
+                            operand += (formula[0] - '0');
                             formula = formula.Substring(1);
                         }
                     }
@@ -834,16 +834,16 @@ namespace Builds.Event.Script
                     switch (nextMark)
                     {
                         case '+':
-                            result += num;
+                            result += operand;
                             break;
                         case '-':
-                            result -= num;
+                            result -= operand;
                             break;
                         case '*':
-                            result *= num;
+                            result *= operand;
                             break;
                         case '/':
-                            result = (int)(result / num);
+                            result = (int)(result / operand);
                             break;
                         default:
                             break;
