@@ -45,21 +45,21 @@ namespace Scenes.World
 
                 for (int i = 0; i < Talk.TalkedIndex.Count; i++)
                 {
-                    int n = Talk.TalkedIndex[i];
+                    int npcIndex = Talk.TalkedIndex[i];
                     // Talked NPCs are placed 2.75 units apart along z, in the order they were
                     // talked to. Their colliders are disabled so they cannot trigger the radar
                     // again.
-                    TutorialNpcs[n].transform.position = Talk.EventPosition + new Vector3(0, 0, 2.75f * (i + 1));
-                    TutorialNpcs[n].GetComponent<BoxCollider>().enabled = false;
+                    TutorialNpcs[npcIndex].transform.position = Talk.EventPosition + new Vector3(0, 0, 2.75f * (i + 1));
+                    TutorialNpcs[npcIndex].GetComponent<BoxCollider>().enabled = false;
                     if (i == 0)
                     {
                         // This forms a chain: the first follower tracks the player, and each later
                         // follower tracks the one before it.
-                        TutorialNpcs[n].GetComponent<TutorialNpc>().Target = Player;
+                        TutorialNpcs[npcIndex].GetComponent<TutorialNpc>().Target = Player;
                     }
                     else
                     {
-                        TutorialNpcs[n].GetComponent<TutorialNpc>().Target = TutorialNpcs[Talk.TalkedIndex[i-1]].GetComponent<Transform>();
+                        TutorialNpcs[npcIndex].GetComponent<TutorialNpc>().Target = TutorialNpcs[Talk.TalkedIndex[i-1]].GetComponent<Transform>();
                     }
                 }
 
