@@ -250,8 +250,7 @@ namespace Scenes.Member
         {
             // An empty list still gives (−1) / 3 + 1 = 1 page, because integer division truncates
             // toward zero.
-            var allpage = (NpcList.Count() - 1) / Views.Length + 1;
-            return allpage;
+            return (NpcList.Count() - 1) / Views.Length + 1;
         }
 
 
@@ -499,10 +498,10 @@ namespace Scenes.Member
                     else
                     {
                         //降格する場合、部下のうち下位役職は付かないルール
-                        foreach (var item_2 in Company.Instance.Npcs.Where(e => e.Value.ParrentID == Npc.ID && e.Value.Roll <= upd).Select(e => e.Value))
+                        foreach (var item in Company.Instance.Npcs.Where(e => e.Value.ParrentID == Npc.ID && e.Value.Roll <= upd).Select(e => e.Value))
                         {
-                            item_2.ParrentID = Guid.Empty;
-                            item_2.MoveFavor(-5f);
+                            item.ParrentID = Guid.Empty;
+                            item.MoveFavor(-5f);
                         }
                     }
                 }
