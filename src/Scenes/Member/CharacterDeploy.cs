@@ -430,9 +430,9 @@ namespace Scenes.Member
 
         public void OnValueChangeRoll()
         {
-            RollType tmp = SelectedRoll();
-            if (tmp == selectedRoll) return;
-            selectedRoll = tmp;
+            RollType roll = SelectedRoll();
+            if (roll == selectedRoll) return;
+            selectedRoll = roll;
             setSuperiorList();
         }
 
@@ -618,8 +618,8 @@ namespace Scenes.Member
         private void contollButton()
         {
             //給与の上下ボタン制御
-            int.TryParse(SalaryInput.text, out int dif);
-            if (dif <= minAmount)
+            int.TryParse(SalaryInput.text, out int amount);
+            if (amount <= minAmount)
             {
                 DnOneSalary.interactable = false;
                 DnTenSalary.interactable = false;
@@ -629,7 +629,7 @@ namespace Scenes.Member
                 DnOneSalary.interactable = true;
                 DnTenSalary.interactable = true;
             }
-            if (dif >= maxAmount)
+            if (amount >= maxAmount)
             {
                 UpOneSalary.interactable = false;
                 UpTenSalary.interactable = false;
@@ -641,8 +641,8 @@ namespace Scenes.Member
             }
 
             //賞与の上下ボタン制御
-            int.TryParse(BonusInput.text, out dif);
-            if (dif <= 0)
+            int.TryParse(BonusInput.text, out amount);
+            if (amount <= 0)
             {
                 DnOneBonus.interactable = false;
                 DnTenBonus.interactable = false;
@@ -652,7 +652,7 @@ namespace Scenes.Member
                 DnOneBonus.interactable = true;
                 DnTenBonus.interactable = true;
             }
-            if (dif >= 255)
+            if (amount >= 255)
             {
                 UpOneBonus.interactable = false;
                 UpTenBonus.interactable = false;
@@ -913,7 +913,7 @@ namespace Scenes.Member
 
         public void ExecuteSearch()
         {
-            bool flg = false;
+            bool hasCondition = false;
             string search_log = string.Empty;
 
             // Each condition narrows the full staff list, and all the conditions are combined with
@@ -925,7 +925,7 @@ namespace Scenes.Member
             //ロールの指定があるか確認
             if (RollSpecify.value > 0)
             {
-                flg = true;
+                hasCondition = true;
                 search_log += "役職：";
                 switch (RollSpecify.value)
                 {
@@ -955,7 +955,7 @@ namespace Scenes.Member
             //上長の指定があるか確認
             if (SuperiorSpecify.value > 0)
             {
-                flg = true;
+                hasCondition = true;
                 if (search_log != string.Empty) search_log += "＞";
                 search_log += "上長：";
                 if (SuperiorSpecify.value == 1)
@@ -975,14 +975,14 @@ namespace Scenes.Member
             if (PriceMin.text != string.Empty)
             {
                 int target_int = int.Parse(PriceMin.text);
-                flg = true;
+                hasCondition = true;
                 npc = npc.Where(e => e.Price >= target_int).ToList();
                 change_log += "単価" + target_int.ToString() + "~";
             }
             if (PriceMax.text != string.Empty)
             {
                 int target_int = int.Parse(PriceMax.text);
-                flg = true;
+                hasCondition = true;
                 npc = npc.Where(e => e.Price <= target_int).ToList();
                 if (change_log == string.Empty) change_log += "単価~";
                 change_log += target_int.ToString();
@@ -997,14 +997,14 @@ namespace Scenes.Member
             if (SalaryMin.text != string.Empty)
             {
                 int target_int = int.Parse(SalaryMin.text);
-                flg = true;
+                hasCondition = true;
                 npc = npc.Where(e => e.Salary >= target_int).ToList();
                 change_log += "給与" + target_int.ToString() + "~";
             }
             if (SalaryMax.text != string.Empty)
             {
                 int target_int = int.Parse(SalaryMax.text);
-                flg = true;
+                hasCondition = true;
                 npc = npc.Where(e => e.Salary <= target_int).ToList();
                 if (change_log == string.Empty) change_log += "給与~";
                 change_log += target_int.ToString();
@@ -1019,14 +1019,14 @@ namespace Scenes.Member
             if (BonusMin.text != string.Empty)
             {
                 int target_int = int.Parse(BonusMin.text);
-                flg = true;
+                hasCondition = true;
                 npc = npc.Where(e => e.Bonus >= target_int).ToList();
                 change_log += "賞与" + target_int.ToString() + "~";
             }
             if (BonusMax.text != string.Empty)
             {
                 int target_int = int.Parse(BonusMax.text);
-                flg = true;
+                hasCondition = true;
                 npc = npc.Where(e => e.Bonus <= target_int).ToList();
                 if (change_log == string.Empty) change_log += "賞与~";
                 change_log += target_int.ToString();
@@ -1041,7 +1041,7 @@ namespace Scenes.Member
             change_log = string.Empty;
             if (SalaryLesser.isOn)
             {
-                flg = true;
+                hasCondition = true;
                 // Keeps working staff paid under 20 or below HopeSalary().
                 npc = npc.Where(e => e.Status == StatusType.Work && (e.Salary < 20f 
                     || e.Salary < e.HopeSalary())).ToList();
@@ -1049,7 +1049,7 @@ namespace Scenes.Member
             }
             if (BonusLesser.isOn)
             {
-                flg = true;
+                hasCondition = true;
                 npc = npc.Where(e => e.Status == StatusType.Work && e.Bonus == 0).ToList();
                 if (change_log != string.Empty) change_log += "・";
                 change_log += "賞与不満";
@@ -1063,7 +1063,7 @@ namespace Scenes.Member
             //評価値の断定
             if (ParamSpecifies.Any(e => e.isOn) && LevelSupecify.text != string.Empty)
             {
-                flg = true;
+                hasCondition = true;
                 string films_log = string.Empty;
                 // The same level applies to every ticked skill, and each ticked skill is another
                 // AND filter.
@@ -1182,7 +1182,7 @@ namespace Scenes.Member
             //指定終了・反映処理
             CloseSearch();
 
-            if (flg)
+            if (hasCondition)
             {
                 SearchLogImage.SetActive(true);
                 SearchLogText.text = search_log;
