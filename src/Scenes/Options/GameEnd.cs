@@ -102,39 +102,39 @@ namespace Scenes.Options
             {
                 // リザルト画面の処理
                 ClearImage.SetActive(true);
-                var stg = new int[5];
+                var points = new int[5];
                 // クリアした年によるポイント
                 var company = Company.Instance;
                 // Earlier clears score more. A clear in year 1 gives 10000 + 10 × 30000 = 310000,
                 // and one in year 11 gives 10000.
-                stg[0] = 10000 + (11 - company.MyCalendar.YearNum) * 30000;
+                points[0] = 10000 + (11 - company.MyCalendar.YearNum) * 30000;
 
                 // 社長のカリスマ成長ポイント
-                stg[1] = company.Charisma.LvUp * 10000 + company.Charisma.ExpUp * 100;
-                var MVPStg = new string[2];
-                var ExpMax = 0;
+                points[1] = company.Charisma.LvUp * 10000 + company.Charisma.ExpUp * 100;
+                var awardNames = new string[2];
+                var maxExp = 0;
 
                 foreach (var npc in company.Npcs.Select(e => e.Value))
                 {
                     // Per-employee growth is LvUp × 100 + ExpUp. For example, 2 level-ups and 35
                     // exp gives 235.
-                    var tmp = npc.Charisma.LvUp * 100 + npc.Charisma.ExpUp;
-                    stg[2] += tmp;
+                    var growth = npc.Charisma.LvUp * 100 + npc.Charisma.ExpUp;
+                    points[2] += growth;
                     // Strictly greater, so on a tie the first employee in enumeration order keeps
                     // the award. If nobody exceeds 0, the name stays null and the award line shows
                     // no name.
-                    if (tmp > stg[3])
+                    if (growth > points[3])
                     {
-                        stg[3] = npc.Charisma.LvUp * 100 + npc.Charisma.ExpUp;
-                        MVPStg[0] = npc.Name;
+                        points[3] = npc.Charisma.LvUp * 100 + npc.Charisma.ExpUp;
+                        awardNames[0] = npc.Name;
                     }
                     // The second award goes to the highest current Exp rather than to the highest
-                    // growth. Its growth value is shown in stg[4].
-                    if (npc.Charisma.Exp > ExpMax)
+                    // growth. Its growth value is shown in points[4].
+                    if (npc.Charisma.Exp > maxExp)
                     {
-                        ExpMax = (int)npc.Charisma.Exp;
-                        stg[4] = npc.Charisma.LvUp * 100 + npc.Charisma.ExpUp;
-                        MVPStg[1] = npc.Name;
+                        maxExp = (int)npc.Charisma.Exp;
+                        points[4] = npc.Charisma.LvUp * 100 + npc.Charisma.ExpUp;
+                        awardNames[1] = npc.Name;
                     }
                 }
 
@@ -143,18 +143,18 @@ namespace Scenes.Options
                 for (var i = 0; i < 5; i++)
                 {
                     //賞ポイント = 賞ポイント + 値(内訳表示用)
-                    PointText[i].text = stg[i].ToString() + " Point";
-                    // Only the first three entries make up the total. stg[3] and stg[4] are award
+                    PointText[i].text = points[i].ToString() + " Point";
+                    // Only the first three entries make up the total. points[3] and points[4] are award
                     // figures shown for breakdown only.
                     if (i < 3)
                     {
                         //総合得点 += 値
-                        all += stg[i];
+                        all += points[i];
                     }
                 }
                 AllPointText.text = all.ToString() + " Point";
-                NpcNameText[0].text = "MVP社長賞 " + MVPStg[0];
-                NpcNameText[1].text = "優秀社員賞 " + MVPStg[1];
+                NpcNameText[0].text = "MVP社長賞 " + awardNames[0];
+                NpcNameText[1].text = "優秀社員賞 " + awardNames[1];
                 // YearNum is shown minus 1 as the elapsed years at clear.
                 ClearYMText.text = (company.MyCalendar.YearNum - 1) + "年";
                 MemberNumText.text = company.Npcs.Count + "人";
@@ -192,10 +192,10 @@ namespace Scenes.Options
         {
             // The save is deleted before returning to the title, so a finished run cannot be
             // continued.
-            var setDat = new FileInfo(Path.Combine(Application.persistentDataPath, "Save.bin"));
-            if (setDat.Exists)
+            var saveFile = new FileInfo(Path.Combine(Application.persistentDataPath, "Save.bin"));
+            if (saveFile.Exists)
             {
-                setDat.Delete();
+                saveFile.Delete();
             }
 
             // 両立用チケットの残り枚数を引き継ぐ
