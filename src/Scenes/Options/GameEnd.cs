@@ -269,23 +269,23 @@ namespace Scenes.Options
 
             // The screenshot coroutine runs first, then this action posts it. The image path must
             // match the file name passed to the capture.
-            StartCoroutine(Util.Coroutines.CoroutineUtil.WaitInOrder(new Action(() =>
+            StartCoroutine(Util.Coroutines.CoroutineUtil.WaitInOrder(() =>
             {
                 // The callback may come from the native side, so ShareResult is read and written
                 // under the same lock as the polling check.
                 var lockObj = new object();
-                StartCoroutine(Util.Coroutines.CoroutineUtil.WaitUntil(new Func<bool>(() =>
+                StartCoroutine(Util.Coroutines.CoroutineUtil.WaitUntil(() =>
                 {
                     lock (lockObj)
                     {
                         return ShareResult.HasValue;
                     }
-                }), new Action(() =>
+                }, () =>
                 {
                     CompleteShare(ShareResult.Value);
-                })));
+                }));
 
-                SocialConnector.Callback = new Action<bool, SocialConnector.ServiceType, string>((isSend, activityType, stringActivityType) =>
+                SocialConnector.Callback = (isSend, activityType, stringActivityType) =>
                 {
                     lock (lockObj)
                     {
@@ -294,10 +294,10 @@ namespace Scenes.Options
                     // The callback clears itself so that later shares from other screens do not
                     // write into this screen's result.
                     SocialConnector.Callback = null;
-                });
+                };
 
                 SocialConnector.PostMessage(SocialConnector.ServiceType.Twitter, message, url, string.Format("{0}/{1}", Application.persistentDataPath, file));
-            }), ScreenShotUtil.SynthesisCaptchaScreen(null, file, ScreenShotOptions)));
+            }, ScreenShotUtil.SynthesisCaptchaScreen(null, file, ScreenShotOptions)));
         }
 
         /// <summary>
