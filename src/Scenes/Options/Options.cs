@@ -55,8 +55,6 @@ namespace Scenes.Options
         /// </summary>
         void Start()
         {
-            Company vCompany = Company.Instance;
-
             // Slot index 0 to 2 maps to the files Slot1.bin to Slot3.bin.
             for (int i = 0; i < 3; i++)
             {
@@ -88,14 +86,14 @@ namespace Scenes.Options
         /// <summary>
         /// BGM音量変更コール
         /// </summary>
-        public void ChangeBGMVolume(float single)
+        public void ChangeBGMVolume(float volume)
         {
             // The change is ignored until Start has set the flag to false, so setup of the meters
             // is never saved as a user edit.
             if (this.isChangeVolumn != null)
             {
-                SoundManager.Instance.BGMVolume = single;
-                this.bgmVolumeValue = single;
+                SoundManager.Instance.BGMVolume = volume;
+                this.bgmVolumeValue = volume;
                 this.isChangeVolumn = true;
             }
         }
@@ -103,12 +101,12 @@ namespace Scenes.Options
         /// <summary>
         /// SE音量変更コール
         /// </summary>
-        public void ChangeSEVolume(float single)
+        public void ChangeSEVolume(float volume)
         {
             if (this.isChangeVolumn != null)
             {
-                SoundManager.Instance.SEVolume = single;
-                this.seVolumeValue = single;
+                SoundManager.Instance.SEVolume = volume;
+                this.seVolumeValue = volume;
                 this.isChangeVolumn = true;
             }
         }
@@ -160,7 +158,7 @@ namespace Scenes.Options
         /// <param name="slot">スロットGameObject</param>
         private bool SlotDisplay(int no, FileInfo file, GameObject slot)
         {
-            bool IsEnable = true;
+            bool isEnabled = true;
             Company data = null;
             SaveDataDetail slotDetail = slot.GetComponent<SaveDataDetail>();
             // Substring(no, 1) picks the full-width digit for the slot, so no must be 0, 1 or 2.
@@ -198,11 +196,11 @@ namespace Scenes.Options
                 slotDetail.ExistImage.SetActive(false);
                 slotDetail.NoneImage.SetActive(true);
                 slotDetail.SlotNo[1].text = slotNoStr;
-                IsEnable = false;
+                isEnabled = false;
             }
             // This is true only when the slot shows data. LoadButton uses it to decide whether the
             // slot can be pressed.
-            return IsEnable;
+            return isEnabled;
         }
 
         /// <summary>
