@@ -12,7 +12,7 @@ namespace Scenes.Options
         /// <summary>
         /// This static table is built once, on first use, and is shared by all instances.
         /// </summary>
-        private static Dictionary<string, int> apf;
+        private static Dictionary<string, int> initialNameIndexes;
 
         private NpcData[] initials = new NpcData[4];
 
@@ -40,12 +40,12 @@ namespace Scenes.Options
             foreach (NpcData current in instance.Npcs.Values)
             {
                 string name = current.Name;
-                int num;
+                int nameIndex;
                 if (name != null)
                 {
-                    if (apf == null)
+                    if (initialNameIndexes == null)
                     {
-                        apf = new Dictionary<string, int>(8)
+                        initialNameIndexes = new Dictionary<string, int>(8)
                         {
                             {
                                 "Ｆ原",
@@ -82,9 +82,9 @@ namespace Scenes.Options
                         };
                     }
                     // Names not in the table are left untouched and take no position.
-                    if (apf.TryGetValue(name, out num))
+                    if (initialNameIndexes.TryGetValue(name, out nameIndex))
                     {
-                        switch (num)
+                        switch (nameIndex)
                         {
                             // The first four keys are renamed to the name stored at key + 4 and
                             // take the same position as that name. Keys 4 to 7 keep their name.
@@ -135,16 +135,16 @@ namespace Scenes.Options
                 this.CharaSelect.SetActive(true);
                 this.NameSelects[0].ClearOptions();
                 this.NameSelects[1].ClearOptions();
-                this.NameSelects[0].AddOptions(NpcData.FIRST.ToList<string>());
-                this.NameSelects[1].AddOptions(NpcData.SECOND.ToList<string>());
+                this.NameSelects[0].AddOptions(NpcData.FIRST.ToList());
+                this.NameSelects[1].AddOptions(NpcData.SECOND.ToList());
             }
         }
 
         public void ChangeToggle(bool rc)
         {
             // A result of -1 means no toggle is on, which hides and disables the name dropdowns.
-            int num = this.checkedIndex();
-            if (num < 0)
+            int npcIndex = this.checkedIndex();
+            if (npcIndex < 0)
             {
                 this.NameSpecify.SetActive(false);
                 this.NameSelects[0].enabled = false;
@@ -158,19 +158,19 @@ namespace Scenes.Options
                 // The first character of the current name selects dropdown 0, and the second
                 // character selects dropdown 1. If no entry matches, the dropdown keeps its
                 // previous value. The name must have at least two characters.
-                string x = this.OrgNames[num].text.Substring(0, 1);
+                string firstChar = this.OrgNames[npcIndex].text.Substring(0, 1);
                 for (int i = 0; i < NpcData.FIRST.Length; i++)
                 {
-                    if (x == NpcData.FIRST[i])
+                    if (firstChar == NpcData.FIRST[i])
                     {
                         this.NameSelects[0].value = i;
                         break;
                     }
                 }
-                string x2 = this.OrgNames[num].text.Substring(1, 1);
+                string secondChar = this.OrgNames[npcIndex].text.Substring(1, 1);
                 for (int j = 0; j < NpcData.SECOND.Length; j++)
                 {
-                    if (x2 == NpcData.SECOND[j])
+                    if (secondChar == NpcData.SECOND[j])
                     {
                         this.NameSelects[1].value = j;
                         break;
@@ -214,19 +214,19 @@ namespace Scenes.Options
             Company instance = Company.Instance;
             instance.CompanyName = this.CompanyName.text;
             instance.Name = this.PresidentName.text;
-            int num = this.checkedIndex();
-            if (num >= 0)
+            int npcIndex = this.checkedIndex();
+            if (npcIndex >= 0)
             {
                 // Certain caption pairs at positions 2 and 3 restore all four table names instead
                 // of renaming one NPC. The pair at position 3 also sets IsbnMode.
-                if (num == 2 && "Ｋ原".Equals(this.NameSelects[0].captionText.text + this.NameSelects[1].captionText.text))
+                if (npcIndex == 2 && "Ｋ原".Equals(this.NameSelects[0].captionText.text + this.NameSelects[1].captionText.text))
                 {
                     this.initials[0].Name = "Ｆ原";
                     this.initials[1].Name = "Ｔ橋";
                     this.initials[2].Name = "Ｙ村";
                     this.initials[3].Name = "Ｍ本";
                 }
-                else if (num == 3 && "Ｉ辺".Equals(this.NameSelects[0].captionText.text + this.NameSelects[1].captionText.text))
+                else if (npcIndex == 3 && "Ｉ辺".Equals(this.NameSelects[0].captionText.text + this.NameSelects[1].captionText.text))
                 {
                     this.initials[0].Name = "Ｆ原";
                     this.initials[1].Name = "Ｔ橋";
@@ -237,7 +237,7 @@ namespace Scenes.Options
                 else
                 {
                     // Otherwise only the checked NPC is renamed, to the two captions joined.
-                    this.initials[num].Name = this.NameSelects[0].captionText.text + this.NameSelects[1].captionText.text;
+                    this.initials[npcIndex].Name = this.NameSelects[0].captionText.text + this.NameSelects[1].captionText.text;
                 }
             }
         }
