@@ -225,10 +225,10 @@ namespace Talvera.Ad.ADG.Banner{
             // Copies the margins instead of editing ADGBottom.Margin directly, so the stored base
             // margins stay unchanged. Index 3 is the bottom margin. up is multiplied by Scale, the
             // reverse of the divide used for sizes.
-            int[] array = new int[ADGBottom.Margin.Length];
-            ADGBottom.Margin.CopyTo(array,0);
-            array[3] = (int)(up * Scale);
-            ADGBottom.changeMarginADG(array);
+            int[] margin = new int[ADGBottom.Margin.Length];
+            ADGBottom.Margin.CopyTo(margin,0);
+            margin[3] = (int)(up * Scale);
+            ADGBottom.changeMarginADG(margin);
         }
 
         /// <summary>
@@ -434,8 +434,8 @@ namespace Talvera.Ad.ADG.Banner{
         /// LocationID is null.
         /// </summary>
         private string MessageToLocationID(string msg){
-            string[] sp = msg.Split(' ');
-            return int.TryParse(sp[sp.Length - 1], out int a) ? sp[sp.Length - 1] : null;
+            string[] tokens = msg.Split(' ');
+            return int.TryParse(tokens[tokens.Length - 1], out _) ? tokens[tokens.Length - 1] : null;
         }
         
         /// <summary>
