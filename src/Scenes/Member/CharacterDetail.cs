@@ -325,65 +325,65 @@ namespace Scenes.Member
 			{
 				"なし"
 			};
-			int num = 0;
+			int selectedIndex = 0;
 			Dictionary<Guid, NpcData> npcs = Company.Instance.Npcs;
-			IEnumerable<NpcData> enumerable = null;
-			int num2 = 0;
+			IEnumerable<NpcData> candidates = null;
+			int sameRollCap = 0;
 			switch (selectedRoll)
 			{
 			case RollType.Member:
-				enumerable = from e in npcs
+				candidates = from e in npcs
 					where e.Value.Roll != RollType.Member
 					select e.Value;
 				break;
 			case RollType.Leader:
-				enumerable = from e in npcs
+				candidates = from e in npcs
 					where e.Value.Roll == RollType.Manager
 					select e.Value;
-				num2 = 4;
+				sameRollCap = 4;
 				break;
 			case RollType.Manager:
-				enumerable = from e in npcs
+				candidates = from e in npcs
 					where e.Value.Roll == RollType.Director
 					select e.Value;
-				num2 = 2;
+				sameRollCap = 2;
 				break;
 			default:
-				enumerable = new List<NpcData>();
+				candidates = new List<NpcData>();
 				break;
 			}
-			int num3 = 1;
-			foreach (NpcData cand in enumerable)
+			int nextIndex = 1;
+			foreach (NpcData cand in candidates)
 			{
 				if (Npc.ID != cand.ID)
 				{
-					int num4 = npcs.Where((KeyValuePair<Guid, NpcData> e) => e.Value.Roll == RollType.Member && e.Value.ParrentID == cand.ID).Count();
-					int num5 = npcs.Where((KeyValuePair<Guid, NpcData> e) => e.Value.Roll == selectedRoll && e.Value.ParrentID == cand.ID).Count();
+					int memberCount = npcs.Where((KeyValuePair<Guid, NpcData> e) => e.Value.Roll == RollType.Member && e.Value.ParrentID == cand.ID).Count();
+					int sameRollCount = npcs.Where((KeyValuePair<Guid, NpcData> e) => e.Value.Roll == selectedRoll && e.Value.ParrentID == cand.ID).Count();
 					// The current superior is always listed, even when their headcount cap is
 					// already reached, so reopening the popup never drops the existing link.
 					if (Npc.ParrentID == cand.ID)
 					{
-						num = num3;
+						selectedIndex = nextIndex;
 						options.Add(cand.Name);
 					}
-					else if (num2 == 0)
+					else if (sameRollCap == 0)
 					{
-						if (num4 < 9)
+						if (memberCount < 9)
 						{
-							num3++;
+							nextIndex++;
 							options.Add(cand.Name);
 						}
 					}
-					else if (num2 > 0 && num5 < num2)
+					else if (sameRollCap > 0 && sameRollCount < sameRollCap)
 					{
-						num3++;
+						nextIndex++;
 						options.Add(cand.Name);
 					}
 				}
 			}
 			SuperiorList.ClearOptions();
 			SuperiorList.AddOptions(options);
-			SuperiorList.value = num;
+			SuperiorList.value = selectedIndex;
 		}
 
 		/// <summary>
