@@ -457,102 +457,101 @@ namespace Scenes.Member
 			// The sign and size of this enum difference drive loyalty. A positive difference gives
 			// +5 per step, so 2 steps gives +10. A negative difference gives -30 per step, so -1
 			// gives -30.
-			int num = (byte)Npc.Roll - (byte)rollType;
-			if (num != 0)
+			int rollDelta = (byte)Npc.Roll - (byte)rollType;
+			if (rollDelta != 0)
 			{
-				if (num > 0)
+				if (rollDelta > 0)
 				{
-					Npc.MoveFavor(5f * (float)num);
+					Npc.MoveFavor(5f * rollDelta);
 				}
 				else
 				{
-					Npc.MoveFavor(30f * (float)num);
+					Npc.MoveFavor(30f * rollDelta);
 					// This detaches subordinates who can no longer report here, and each one loses
 					// 5 loyalty. For Member that is everyone pointing at this employee. Otherwise
 					// it is those whose role value is at or below the new one.
 					if (rollType == RollType.Member)
 					{
 						Func<KeyValuePair<Guid, NpcData>, bool> predicate = (KeyValuePair<Guid, NpcData> e) => e.Value.ParrentID == Npc.ID;
-						foreach (NpcData item in from e in Company.Instance.Npcs
+						foreach (NpcData subordinate in from e in Company.Instance.Npcs
 							where predicate(e)
 							select e.Value)
 						{
-							item.ParrentID = Guid.Empty;
-							item.MoveFavor(-5f);
+							subordinate.ParrentID = Guid.Empty;
+							subordinate.MoveFavor(-5f);
 						}
 					}
 					else
 					{
-						Func<KeyValuePair<Guid, NpcData>, bool> predicate2 = (KeyValuePair<Guid, NpcData> e) => e.Value.ParrentID == Npc.ID && e.Value.Roll <= rollType;
-						foreach (NpcData item2 in from e in Company.Instance.Npcs
-							where predicate2(e)
+						Func<KeyValuePair<Guid, NpcData>, bool> predicate = (KeyValuePair<Guid, NpcData> e) => e.Value.ParrentID == Npc.ID && e.Value.Roll <= rollType;
+						foreach (NpcData subordinate in from e in Company.Instance.Npcs
+							where predicate(e)
 							select e.Value)
 						{
-							item2.ParrentID = Guid.Empty;
-							item2.MoveFavor(-5f);
+							subordinate.ParrentID = Guid.Empty;
+							subordinate.MoveFavor(-5f);
 						}
 					}
 				}
 				Npc.Roll = rollType;
 			}
-			bool flag = false;
-			Guid empty = Guid.Empty;
-			Guid parrentID = Npc.ParrentID;
+			bool superiorChanged = false;
+			Guid superiorID = Guid.Empty;
+			Guid oldParrentID = Npc.ParrentID;
 			// The chosen superior is resolved by display name, so the first NPC with that name
 			// wins.
-			string text = SuperiorList.captionText.text;
-			if (!text.Equals("なし"))
+			string superiorName = SuperiorList.captionText.text;
+			if (!superiorName.Equals("なし"))
 			{
-				empty = (from e in Company.Instance.Npcs
-					where e.Value.Name == text
+				superiorID = (from e in Company.Instance.Npcs
+					where e.Value.Name == superiorName
 					select e.Key).First();
 			}
-			if (empty != Npc.ParrentID)
+			if (superiorID != Npc.ParrentID)
 			{
-				flag = true;
+				superiorChanged = true;
 				// Changing an existing superior with no role change costs loyalty. It is skipped
 				// when the new superior's RelationalID contains this employee. The cost is 10,
 				// plus 5 per Favor level above 11. For example, Lv 13 costs 10 + 10 = 20.
-				if (Npc.ParrentID != Guid.Empty && num == 0 && (!(empty != Guid.Empty) || !Company.Instance.Npcs[empty].RelationalID.Contains(Npc.ID)))
+				if (Npc.ParrentID != Guid.Empty && rollDelta == 0 && (superiorID == Guid.Empty || !Company.Instance.Npcs[superiorID].RelationalID.Contains(Npc.ID)))
 				{
-					float num2 = 10f;
+					float penalty = 10f;
 					if (Npc.Favor.Lv > 11)
 					{
-						num2 += (float)((Npc.Favor.Lv - 11) * 5);
+						penalty += (Npc.Favor.Lv - 11) * 5;
 					}
-					Npc.MoveFavor(-1f * num2);
+					Npc.MoveFavor(-1f * penalty);
 				}
-				Npc.ParrentID = empty;
+				Npc.ParrentID = superiorID;
 				// The new superior gains leadership of 10, 50 for a Leader, or 90 for a Manager.
 				// Nothing is granted when this employee's Favor is already at level 15.
-				if (empty != Guid.Empty && Npc.Favor.Lv < 15)
+				if (superiorID != Guid.Empty && Npc.Favor.Lv < 15)
 				{
-					float num3 = 10f;
+					float leadership = 10f;
 					if (Npc.Roll == RollType.Leader)
 					{
-						num3 += 40f;
+						leadership += 40f;
 					}
 					else if (Npc.Roll == RollType.Manager)
 					{
-						num3 += 80f;
+						leadership += 80f;
 					}
-					Company.Instance.Npcs[empty].MoveLeadership(num3);
+					Company.Instance.Npcs[superiorID].MoveLeadership(leadership);
 				}
 			}
-			else if (num > 0 && empty != Guid.Empty)
+			else if (rollDelta > 0 && superiorID != Guid.Empty)
 			{
 				// With the superior unchanged and a positive role delta, the superior still gains
 				// 40 for a Leader or 80 otherwise.
-				float num4 = ((Npc.Roll == RollType.Leader) ? 40f : 80f);
-				Company.Instance.Npcs[empty].MoveLeadership(num4);
+				Company.Instance.Npcs[superiorID].MoveLeadership((Npc.Roll == RollType.Leader) ? 40f : 80f);
 			}
-			if (num != 0 || flag)
+			if (rollDelta != 0 || superiorChanged)
 			{
 				// The hierarchy index is rebuilt after any role or superior change, so views that
 				// read it stay consistent.
 				Company.Instance.Hierarchy = HierarchyIndex.Parse(Company.Instance.Npcs);
 			}
-			if (num != 0 || empty != parrentID)
+			if (rollDelta != 0 || superiorID != oldParrentID)
 			{
 				DrawUpdate();
 			}
