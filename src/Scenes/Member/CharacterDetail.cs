@@ -691,8 +691,8 @@ namespace Scenes.Member
 		{
 			// Non-numeric text counts as 0. Each direction's buttons are disabled together once a
 			// bound is reached.
-			int.TryParse(SBInput.text, out int num);
-			if (num <= minAmount)
+			int.TryParse(SBInput.text, out int amount);
+			if (amount <= minAmount)
 			{
 				DnOne.interactable = false;
 				DnTen.interactable = false;
@@ -702,7 +702,7 @@ namespace Scenes.Member
 				DnOne.interactable = true;
 				DnTen.interactable = true;
 			}
-			if (num >= maxAmount)
+			if (amount >= maxAmount)
 			{
 				UpOne.interactable = false;
 				UpTen.interactable = false;
@@ -720,22 +720,22 @@ namespace Scenes.Member
 		/// </summary>
 		public void ChangeAmountButton(int dif)
 		{
-			int.TryParse(SBInput.text, out int num);
-			int num2 = num + dif;
-			bool flag = true;
-			if (num2 < minAmount)
+			int.TryParse(SBInput.text, out int current);
+			int amount = current + dif;
+			bool inRange = true;
+			if (amount < minAmount)
 			{
-				num2 = minAmount;
-				flag = false;
+				amount = minAmount;
+				inRange = false;
 			}
-			if (num2 > maxAmount)
+			if (amount > maxAmount)
 			{
-				num2 = maxAmount;
-				flag = false;
+				amount = maxAmount;
+				inRange = false;
 			}
-			SBInput.text = num2.ToString();
+			SBInput.text = amount.ToString();
 			contollButton();
-			if (flag)
+			if (inRange)
 			{
 				ErrorMessage.text = string.Empty;
 			}
