@@ -765,95 +765,95 @@ namespace Scenes.Member
 		/// </summary>
 		public void ExecuteSBChange()
 		{
-			float num = int.TryParse(SBText.text, out int typed) ? typed : 0;
-			bool flag = false;
-			float num2 = Npc.Salary;
+			float amount = int.TryParse(SBText.text, out int typed) ? typed : 0;
+			bool isBonus = false;
+			float current = Npc.Salary;
 			if (SBTitleText.text == "賞与変更")
 			{
-				flag = true;
-				num2 = Npc.Bonus;
+				isBonus = true;
+				current = Npc.Bonus;
 			}
-			if (num == num2)
+			if (amount == current)
 			{
 				SubSBClose();
 				return;
 			}
-			bool flag2 = true;
-			if (num < minAmount)
+			bool inRange = true;
+			if (amount < minAmount)
 			{
-				num = minAmount;
-				flag2 = false;
+				amount = minAmount;
+				inRange = false;
 			}
-			if (num > maxAmount)
+			if (amount > maxAmount)
 			{
-				num = maxAmount;
-				flag2 = false;
+				amount = maxAmount;
+				inRange = false;
 			}
 			// An out-of-range value is not applied. It is clamped into the field and the user must
 			// confirm again.
-			if (!flag2)
+			if (!inRange)
 			{
-				SBInput.text = num.ToString();
+				SBInput.text = amount.ToString();
 				contollButton();
 				ErrorMessage.text = "変更可能範囲を超えましたので、範囲内の値に変更しました";
 				return;
 			}
-			if (num < 0f)
+			if (amount < 0f)
 			{
-				num = 0f;
+				amount = 0f;
 			}
-			else if (num > 255f)
+			else if (amount > 255f)
 			{
-				num = 255f;
+				amount = 255f;
 			}
 			// The salary limits are checked again against the stored salary: at least 10, at most
 			// +20, at most -10.
-			if (!flag)
+			if (!isBonus)
 			{
-				if (num < 10f)
+				if (amount < 10f)
 				{
-					num = 10f;
+					amount = 10f;
 				}
-				if (num - num2 > 20f)
+				if (amount - current > 20f)
 				{
-					num = num2 + 20f;
+					amount = current + 20f;
 				}
-				else if (num - num2 < -10f)
+				else if (amount - current < -10f)
 				{
-					num = num2 + -10f;
+					amount = current - 10f;
 				}
 			}
-			if (flag)
+			if (isBonus)
 			{
-				Npc.Bonus = num;
+				Npc.Bonus = amount;
 			}
 			else
 			{
-				Npc.Salary = num;
+				Npc.Salary = amount;
 			}
 			// Loyalty response to the change. Any raise gives +2, or +7 when it exceeds 5 for
 			// salary or 10 for bonus. A cut or no net change gives -10, and salary also adds twice
 			// the delta. For example, a salary cut of 5 gives -10 - 10 = -20.
-			float num3 = num - num2;
-			float num4 = 0f;
-			if (num3 > 0f)
+			float delta = amount - current;
+			float favor = 0f;
+			if (delta > 0f)
 			{
-				num4 = 2f;
-				float num5 = (flag ? 10f : 5f);
-				if (num3 > num5)
+				favor = 2f;
+				float bigRaise = (isBonus ? 10f : 5f);
+				if (delta > bigRaise)
 				{
-					num4 += 5f;
+					favor += 5f;
 				}
 			}
 			else
 			{
-				num4 = -10f;
-				if (!flag)
+				favor = -10f;
+				if (!isBonus)
 				{
-					num4 += num3 * 2f;
+					favor += delta * 2f;
 				}
 			}
-			Npc.MoveFavor(num4);
+			Npc.MoveFavor(favor);
 			DrawUpdate();
 			SubSBClose();
 		}
