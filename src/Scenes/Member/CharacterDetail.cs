@@ -158,10 +158,10 @@ namespace Scenes.Member
 			}
 			else
 			{
-				NpcData npcData = (from e in Company.Instance.Npcs
+				NpcData superior = (from e in Company.Instance.Npcs
 					where e.Value.ID == Npc.ParrentID
 					select e.Value).First();
-				SuperiorText.text = npcData.Name;
+				SuperiorText.text = superior.Name;
 			}
 			StatusText.text = StatusName.getName(Npc.Status);
 			HireYm.text = "入社：" + Npc.HireDate.YmString();
@@ -180,10 +180,10 @@ namespace Scenes.Member
 				// application.
 				if (Company.Instance.Npcs.Any((KeyValuePair<Guid, NpcData> e) => e.Value.RelationalID.Contains(Npc.ID)))
 				{
-					NpcData npcData2 = (from e in Company.Instance.Npcs
+					NpcData referrer = (from e in Company.Instance.Npcs
 						where e.Value.RelationalID.Contains(Npc.ID)
 						select e.Value).First();
-					WayToHire.text = "採用：社員紹介制度\n\n紹介者：" + npcData2.Name;
+					WayToHire.text = "採用：社員紹介制度\n\n紹介者：" + referrer.Name;
 				}
 				else
 				{
@@ -193,10 +193,10 @@ namespace Scenes.Member
 			else if (Npc.HireReason.Equals("社員紹介制度"))
 			{
 				// A referrer who has left is kept in FreeNpcs.
-				NpcData npcData3 = (from e in Company.Instance.Npcs.Concat(Company.Instance.FreeNpcs)
+				NpcData referrer = (from e in Company.Instance.Npcs.Concat(Company.Instance.FreeNpcs)
 					where e.Value.RelationalID.Contains(Npc.ID)
 					select e.Value).First();
-				WayToHire.text = "採用：社員紹介制度\n\n紹介者：" + npcData3.Name;
+				WayToHire.text = "採用：社員紹介制度\n\n紹介者：" + referrer.Name;
 			}
 			else
 			{
