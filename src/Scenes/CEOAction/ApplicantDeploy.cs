@@ -17,9 +17,9 @@ namespace Scenes.CEOAction
             }
 
             // Checks the sound effect is registered before playing it.
-            if (Util.Singleton.SingletonMonoBehaviour<Util.Sounds.SoundManager>.Instance.IsContainsSE(Util.Sounds.SE.ふわ_浮上_短))
+            if (Util.Sounds.SoundManager.Instance.IsContainsSE(Util.Sounds.SE.ふわ_浮上_短))
             {
-                Util.Singleton.SingletonMonoBehaviour<Util.Sounds.SoundManager>.Instance.PlaySE(Util.Sounds.SE.ふわ_浮上_短);
+                Util.Sounds.SoundManager.Instance.PlaySE(Util.Sounds.SE.ふわ_浮上_短);
             }
         }
     }

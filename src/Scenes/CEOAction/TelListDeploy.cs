@@ -19,9 +19,9 @@ namespace Scenes.CEOAction
             }
 
             // Plays the opening sound only if that effect is loaded.
-            if (Util.Singleton.SingletonMonoBehaviour<Util.Sounds.SoundManager>.Instance.IsContainsSE(Util.Sounds.SE.ふわ_浮上_短))
+            if (Util.Sounds.SoundManager.Instance.IsContainsSE(Util.Sounds.SE.ふわ_浮上_短))
             {
-                Util.Singleton.SingletonMonoBehaviour<Util.Sounds.SoundManager>.Instance.PlaySE(Util.Sounds.SE.ふわ_浮上_短);
+                Util.Sounds.SoundManager.Instance.PlaySE(Util.Sounds.SE.ふわ_浮上_短);
             }
         }
     }

@@ -89,9 +89,9 @@ namespace Scenes.CompanyInfo
 		{
 			yield return DrawCompanyInfo();
 
-			if (SingletonMonoBehaviour<SoundManager>.Instance.IsContainsSE(SE.menu_push))
+			if (SoundManager.Instance.IsContainsSE(SE.menu_push))
 			{
-				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SE.menu_push, false, 0.0f, false);
+				SoundManager.Instance.PlaySE(SE.menu_push, false, 0.0f, false);
 			}
 		}
 
@@ -101,7 +101,7 @@ namespace Scenes.CompanyInfo
 			// Re-checked every frame because the ad may finish loading or the ticket count may
 			// change while the panel is open; below 10 tickets and with an ad loaded, the button
 			// is enabled.
-			if (Company.Instance.MyCalendar.Tickets < 10 && SingletonMonoBehaviour<ADGMovieManager>.Instance.IsLoaded)
+			if (Company.Instance.MyCalendar.Tickets < 10 && ADGMovieManager.Instance.IsLoaded)
 			{
 				AdViewButton.interactable = true;
 			}
@@ -118,7 +118,7 @@ namespace Scenes.CompanyInfo
 		void OnEnable()
 		{
 			// 広告の再生終了コールバック
-			SingletonMonoBehaviour<ADGMovieManager>.Instance.CallBack[MovieCallBack.Complete] += AdViewComplete;
+			ADGMovieManager.Instance.CallBack[MovieCallBack.Complete] += AdViewComplete;
 
 			// 購入完了のコールバック
 			SingletonMonoBehaviour<UnityIAPManager>.Instance.PurchaseProducts[0]._OnCompletePurchase = BuyClose;
@@ -127,7 +127,7 @@ namespace Scenes.CompanyInfo
 		void OnDisable()
 		{
 			// 広告の再生終了
-			SingletonMonoBehaviour<ADGMovieManager>.Instance.CallBack[MovieCallBack.Complete] -= AdViewComplete;
+			ADGMovieManager.Instance.CallBack[MovieCallBack.Complete] -= AdViewComplete;
 
 			// 購入完了のコールバック
 			SingletonMonoBehaviour<UnityIAPManager>.Instance.PurchaseProducts[0]._OnCompletePurchase = null;
@@ -215,7 +215,7 @@ namespace Scenes.CompanyInfo
 			TicketNum.text = co.MyCalendar.Tickets.ToString() + "枚";
 			ChargedTicketNum.text = co.MyCalendar.ChargedTickets.ToString() + "枚";
 
-			if (co.MyCalendar.Tickets < 10 && SingletonMonoBehaviour<ADGMovieManager>.Instance.IsLoaded)
+			if (co.MyCalendar.Tickets < 10 && ADGMovieManager.Instance.IsLoaded)
 			{
 				AdViewButton.interactable = true;
 			}
@@ -253,9 +253,9 @@ namespace Scenes.CompanyInfo
 		/// </summary>
 		public void BuyClick()
 		{
-			if (SingletonMonoBehaviour<SoundManager>.Instance.IsContainsSE(SE.menu_push))
+			if (SoundManager.Instance.IsContainsSE(SE.menu_push))
 			{
-				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SE.menu_push, false, 0.0f, false);
+				SoundManager.Instance.PlaySE(SE.menu_push, false, 0.0f, false);
 			}
 
 			BuyImage.SetActive(true);
@@ -270,9 +270,9 @@ namespace Scenes.CompanyInfo
 		/// </summary>
 		public void BuyClose()
 		{
-			if (SingletonMonoBehaviour<SoundManager>.Instance.IsContainsSE(SE.menu_push))
+			if (SoundManager.Instance.IsContainsSE(SE.menu_push))
 			{
-				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SE.menu_push, false, 0.0f, false);
+				SoundManager.Instance.PlaySE(SE.menu_push, false, 0.0f, false);
 			}
 
 			BuyImage.SetActive(false);
@@ -313,9 +313,9 @@ namespace Scenes.CompanyInfo
 				return;
 			}
 
-			if (SingletonMonoBehaviour<SoundManager>.Instance.IsContainsSE(SE.menu_push))
+			if (SoundManager.Instance.IsContainsSE(SE.menu_push))
 			{
-				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SE.menu_push, false, 0.0f, false);
+				SoundManager.Instance.PlaySE(SE.menu_push, false, 0.0f, false);
 			}
 
 			AdViewImage.SetActive(true);
@@ -330,9 +330,9 @@ namespace Scenes.CompanyInfo
 		/// </summary>
 		public void AdViewClose()
 		{
-			if (SingletonMonoBehaviour<SoundManager>.Instance.IsContainsSE(SE.menu_push))
+			if (SoundManager.Instance.IsContainsSE(SE.menu_push))
 			{
-				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SE.menu_push, false, 0.0f, false);
+				SoundManager.Instance.PlaySE(SE.menu_push, false, 0.0f, false);
 			}
 
 			AdViewImage.SetActive(false);
@@ -344,7 +344,7 @@ namespace Scenes.CompanyInfo
 		/// </summary>
 		public void AdViewExecute()
 		{
-			SingletonMonoBehaviour<ADGMovieManager>.Instance.Show(null);
+			ADGMovieManager.Instance.Show(null);
 		}
 
 		/// <summary>

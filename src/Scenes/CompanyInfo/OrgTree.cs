@@ -40,9 +40,9 @@ namespace Scenes.CompanyInfo
 			// placed right after it.
 			recursiveOrgTree(0, Company.Instance.Hierarchy.ToList(), ScrollContent);
 
-			if (SingletonMonoBehaviour<SoundManager>.Instance.IsContainsSE(SE.menu_push))
+			if (SoundManager.Instance.IsContainsSE(SE.menu_push))
 			{
-				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SE.menu_push, false, 0.0f, false);
+				SoundManager.Instance.PlaySE(SE.menu_push, false, 0.0f, false);
 			}
 		}
 

@@ -58,9 +58,9 @@ namespace Scenes.CompanyInfo
 			PrefferedToggle.isOn = myRecruit.ExperiencePreferred;
 			ExtendToggle.isOn = myRecruit.MemberExtend;
 
-			if (SingletonMonoBehaviour<SoundManager>.Instance.IsContainsSE(SE.menu_push))
+			if (SoundManager.Instance.IsContainsSE(SE.menu_push))
 			{
-				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SE.menu_push, false, 0.0f, false);
+				SoundManager.Instance.PlaySE(SE.menu_push, false, 0.0f, false);
 			}
 		}
 

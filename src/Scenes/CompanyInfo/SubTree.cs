@@ -33,9 +33,9 @@ namespace Scenes.CompanyInfo
 
 		public void OnClick()
 		{
-			if (SingletonMonoBehaviour<SoundManager>.Instance.IsContainsSE(SE.menu_push))
+			if (SoundManager.Instance.IsContainsSE(SE.menu_push))
 			{
-				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SE.menu_push, false, 0.0f, false);
+				SoundManager.Instance.PlaySE(SE.menu_push, false, 0.0f, false);
 			}
 
 			if (Container.activeInHierarchy)

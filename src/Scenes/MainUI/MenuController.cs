@@ -22,9 +22,9 @@ namespace Scenes.MainUI
         {
             // The OK sound plays only if the sound manager has it loaded, so a missing clip never
             // blocks the toggle.
-            if (Util.Singleton.SingletonMonoBehaviour<Util.Sounds.SoundManager>.Instance.IsContainsSE(Util.Sounds.SE.OK))
+            if (Util.Sounds.SoundManager.Instance.IsContainsSE(Util.Sounds.SE.OK))
             {
-                Util.Singleton.SingletonMonoBehaviour<Util.Sounds.SoundManager>.Instance.PlaySE(Util.Sounds.SE.OK, false, 0f, false);
+                Util.Sounds.SoundManager.Instance.PlaySE(Util.Sounds.SE.OK, false, 0f, false);
             }
 
             // Clicking the already open menu closes it; otherwise this menu opens and replaces the
@@ -44,9 +44,9 @@ namespace Scenes.MainUI
         //行動メニューをクリック
         public void ActionMenuClick()
         {
-            if (Util.Singleton.SingletonMonoBehaviour<Util.Sounds.SoundManager>.Instance.IsContainsSE(Util.Sounds.SE.OK))
+            if (Util.Sounds.SoundManager.Instance.IsContainsSE(Util.Sounds.SE.OK))
             {
-                Util.Singleton.SingletonMonoBehaviour<Util.Sounds.SoundManager>.Instance.PlaySE(Util.Sounds.SE.OK, false, 0f, false);
+                Util.Sounds.SoundManager.Instance.PlaySE(Util.Sounds.SE.OK, false, 0f, false);
             }
 
             if (SubMenuStatus == 2)

@@ -121,9 +121,9 @@ namespace Scenes.Member
 		private void Awake()
 		{
 			TargetCanvas = GetComponent<Canvas>();
-			if (SingletonMonoBehaviour<SoundManager>.Instance.IsContainsSE(SE.sound))
+			if (SoundManager.Instance.IsContainsSE(SE.sound))
 			{
-				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SE.sound);
+				SoundManager.Instance.PlaySE(SE.sound);
 			}
 		}
 
@@ -137,9 +137,9 @@ namespace Scenes.Member
 
 		public void Close()
 		{
-			if (SingletonMonoBehaviour<SoundManager>.Instance.IsContainsSE(SE.sound))
+			if (SoundManager.Instance.IsContainsSE(SE.sound))
 			{
-				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SE.sound);
+				SoundManager.Instance.PlaySE(SE.sound);
 			}
 			TargetCanvas.enabled = false;
 			NpcView.DisplayByMode();
@@ -260,9 +260,9 @@ namespace Scenes.Member
 
 		public void ChangeRoll()
 		{
-			if (SingletonMonoBehaviour<SoundManager>.Instance.IsContainsSE(SE.sound))
+			if (SoundManager.Instance.IsContainsSE(SE.sound))
 			{
-				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SE.sound);
+				SoundManager.Instance.PlaySE(SE.sound);
 			}
 			ChangePopUp.SetActive(value: true);
 			RollPopup.SetActive(value: true);
@@ -427,9 +427,9 @@ namespace Scenes.Member
 
 		public void SubRollClose()
 		{
-			if (SingletonMonoBehaviour<SoundManager>.Instance.IsContainsSE(SE.sound))
+			if (SoundManager.Instance.IsContainsSE(SE.sound))
 			{
-				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SE.sound);
+				SoundManager.Instance.PlaySE(SE.sound);
 			}
 			if (!LeaderRadio.interactable)
 			{
@@ -560,9 +560,9 @@ namespace Scenes.Member
 
 		public void ChangeState()
 		{
-			if (SingletonMonoBehaviour<SoundManager>.Instance.IsContainsSE(SE.sound))
+			if (SoundManager.Instance.IsContainsSE(SE.sound))
 			{
-				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SE.sound);
+				SoundManager.Instance.PlaySE(SE.sound);
 			}
 			ChangePopUp.SetActive(value: true);
 			State.SetActive(value: true);
@@ -594,9 +594,9 @@ namespace Scenes.Member
 
 		public void SubStatusClose()
 		{
-			if (SingletonMonoBehaviour<SoundManager>.Instance.IsContainsSE(SE.sound))
+			if (SoundManager.Instance.IsContainsSE(SE.sound))
 			{
-				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SE.sound);
+				SoundManager.Instance.PlaySE(SE.sound);
 			}
 			State.SetActive(value: false);
 			ChangePopUp.SetActive(value: false);
@@ -648,9 +648,9 @@ namespace Scenes.Member
 		/// </summary>
 		public void ChangeSalary()
 		{
-			if (SingletonMonoBehaviour<SoundManager>.Instance.IsContainsSE(SE.sound))
+			if (SoundManager.Instance.IsContainsSE(SE.sound))
 			{
-				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SE.sound);
+				SoundManager.Instance.PlaySE(SE.sound);
 			}
 			ChangePopUp.SetActive(value: true);
 			SalaryBonusPopup.SetActive(value: true);
@@ -671,9 +671,9 @@ namespace Scenes.Member
 
 		public void ChangeBonus()
 		{
-			if (SingletonMonoBehaviour<SoundManager>.Instance.IsContainsSE(SE.sound))
+			if (SoundManager.Instance.IsContainsSE(SE.sound))
 			{
-				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SE.sound);
+				SoundManager.Instance.PlaySE(SE.sound);
 			}
 			ChangePopUp.SetActive(value: true);
 			SalaryBonusPopup.SetActive(value: true);
@@ -747,9 +747,9 @@ namespace Scenes.Member
 
 		public void SubSBClose()
 		{
-			if (SingletonMonoBehaviour<SoundManager>.Instance.IsContainsSE(SE.sound))
+			if (SoundManager.Instance.IsContainsSE(SE.sound))
 			{
-				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SE.sound);
+				SoundManager.Instance.PlaySE(SE.sound);
 			}
 			if (SBTitleText.text == "賞与変更")
 			{
