@@ -183,23 +183,23 @@ namespace Scenes.CompanyInfo
 			Vector2 rankTmp = CharismaPoint.anchorMax;
 			// The bar's right anchor is level divided by 15, so level 6 fills 0.4 of the width;
 			// levels above 15 go past the end.
-			rankTmp.x = (co.Charisma.Lv / (float)(15));
+			rankTmp.x = (co.Charisma.Lv / 15f);
 			CharismaPoint.anchorMax = rankTmp;
 
 			rankTmp = LeadershipPoint.anchorMax;
-			rankTmp.x = (co.Leadership.Lv / (float)(15));
+			rankTmp.x = (co.Leadership.Lv / 15f);
 			LeadershipPoint.anchorMax = rankTmp;
 
 			rankTmp = TechnologyPoint.anchorMax;
-			rankTmp.x = (co.Technology.Lv / (float)(15));
+			rankTmp.x = (co.Technology.Lv / 15f);
 			TechnologyPoint.anchorMax = rankTmp;
 
 			rankTmp = SalesPoint.anchorMax;
-			rankTmp.x = (co.Sales.Lv / (float)(15));
+			rankTmp.x = (co.Sales.Lv / 15f);
 			SalesPoint.anchorMax = rankTmp;
 
 			rankTmp = CreditPoint.anchorMax;
-			rankTmp.x = (co.Credit / (float)(creditMax));
+			rankTmp.x = (co.Credit / (float)creditMax);
 			CreditPoint.anchorMax = rankTmp;
 
 			// The toggle reads a static field, so its state lasts across scene loads for as long
