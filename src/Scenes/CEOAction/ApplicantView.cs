@@ -53,20 +53,20 @@ namespace Scenes.CEOAction
 
         public void View()
         {
-            NpcData third = null;
-            string trouble = "Applicant05";
+            NpcData referrer = null;
+            string eventName = "Applicant05";
 
             // When a company NPC lists this applicant in RelationalID, the first such NPC becomes
             // Npc and introduces them through Applicant01; otherwise Applicant05 runs with no Npc.
             if (Company.Instance.Npcs.Any(e => e.Value.RelationalID.Contains(Npc.ID)))
             {
-                third = Company.Instance.Npcs.Where(e => e.Value.RelationalID.Contains(Npc.ID)).Select(e => e.Value).First();
-                trouble = "Applicant01";
+                referrer = Company.Instance.Npcs.Where(e => e.Value.RelationalID.Contains(Npc.ID)).Select(e => e.Value).First();
+                eventName = "Applicant01";
             }
 
             // 次のイベント用のリソースを読み込む
-            EventParser.EventDefined = Resources.Load(trouble) as TextAsset;
-            EventParser.Npc = third;
+            EventParser.EventDefined = Resources.Load(eventName) as TextAsset;
+            EventParser.Npc = referrer;
             EventParser.ThirdPartyName = string.Empty;
             EventParser.Applicant = Npc;
             // All static state must be set before the load so EventParser.Start in the talk scene

@@ -73,10 +73,10 @@ namespace Scenes.CompanyInfo
 					texts[0].text = "↓";
 					// The child container is built and filled before it is hidden, so it starts
 					// collapsed with its rows already made.
-					GameObject gobj1 = Instantiate(Container, transform);
-					recursiveOrgTree(level + 1, hierarchyIndex.Participant, gobj1.transform);
-					gobj1.SetActive(false);
-					subTree.Container = gobj1;
+					GameObject childContainer = Instantiate(Container, transform);
+					recursiveOrgTree(level + 1, hierarchyIndex.Participant, childContainer.transform);
+					childContainer.SetActive(false);
+					subTree.Container = childContainer;
 					subTree.ParentContainer = transform as RectTransform;
 				}
 
